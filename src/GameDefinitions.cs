@@ -92,6 +92,9 @@ public class GameDefinitions : MonoBehaviour
 		//	デバッグの生成
 		TADebug.Create();
 		
+		//	First-run defaults
+		Config.InitAtFirst();
+		
 		//	システムの生成
 		GameSystem.Create( p_DefaultScene );
 		
@@ -117,3 +120,6 @@ public class GameDefinitions : MonoBehaviour
 		return -1;
 	}
 }
+
+// The short name that the scripts use for GameDefinitions.
+public class def : GameDefinitions {}

@@ -60,7 +60,7 @@ public class GameUtils
 	 * @param path 経路
 	 * @return 見つかったトランスフォーム。見つからなかったら無し
 	 */
-	public static Transform FindTransform(string targetName, Transform obj, string path)
+	public static Transform FindTransform(string targetName, Transform obj, string path = null)
 	{
 		if (path == null) {
 			path = string.Empty;

@@ -253,8 +253,8 @@ public class OptionPanel : MonoBehaviour
 						mode = ModeTable.TableGet(n);
 						if (mode != null)
 						{
-							// DIF_NORMAL = 0, DIF_EASY, DIF_HARD, DIF_MAX
-							for (int difNo = 0; difNo < (int)def.eDifficulty.DIF_MAX; difNo++)
+							// Easy = 0, Normal, Difficult, NUM
+							for (int difNo = 0; difNo < (int)def.eDifficulty.NUM; difNo++)
 							{
 								{
 									for (int lvNo = 0; lvNo < mode["MENU"].Count; lvNo++)

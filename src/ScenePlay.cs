@@ -192,7 +192,7 @@ public class ScenePlay : MonoBehaviour
 
         tegakiManager.mode      = s_Mode;
         tegakiManager.subMode   = s_SubMode;
-        tegakiManager.reconMode = Config.BoolGet(Config.eProperty.bPenMode) ? (TegakiManager2.eReconMode.EveryChar) : (TegakiManager2.eReconMode.WholeChar);
+        tegakiManager.reconMode = Config.BoolGet(Config.eProperty.bPenMode) ? (TegakiManager2.eReconMode.EveryChar) : (TegakiManager2.eReconMode.AllChar);
         tegakiManager.onCreated = new TegakiManager2.OnCreated(onTegakiManagerCreated);
         tegakiManager.onRecognized = new TegakiManager2.OnRecognized(onTegakiManagerRecognized);
         tegakiManager.onRecognizedSingle = new TegakiManager2.OnRecognizedSingle(onTegakiManagerRecognizedSingle);
@@ -232,8 +232,8 @@ public class ScenePlay : MonoBehaviour
 		// Word mode compares the whole string. One-character mode accepts either the first
 		// recognised character or the whole string, matched through SameCharTable.
 		if ((s_SubMode == def.eSubMode.Word && SameCharTable.isSame(p_Str, m_TargetString)) ||
-			(s_SubMode == def.eSubMode.OneChar && SameCharTable.isSame(p_Str[0], m_TargetChar)) ||
-			(s_SubMode == def.eSubMode.OneChar && SameCharTable.isSame(p_Str, m_TargetString))) {
+			(s_SubMode == def.eSubMode.One && SameCharTable.isSame(p_Str[0], m_TargetChar)) ||
+			(s_SubMode == def.eSubMode.One && SameCharTable.isSame(p_Str, m_TargetString))) {
 			TADebug.Log(eTAG, "SEIKAI");
 			return true;
 		}
@@ -744,7 +744,7 @@ public class ScenePlay : MonoBehaviour
 		m_bPlayingVoice = true;
 		
 		if (s_Mode == def.eMode.AlphabetL || s_Mode == def.eMode.AlphabetS) {
-			if (s_SubMode != def.eSubMode.OneChar) {
+			if (s_SubMode != def.eSubMode.One) {
 				float fDuration = SoundHelper.SePlayOneShot( m_VoiceFile );
 				yield return new WaitForSeconds(fDuration);
 				yield return new WaitForSeconds(0.25f);
@@ -766,7 +766,7 @@ public class ScenePlay : MonoBehaviour
 			// 単語の音
 			float fDuration = SoundHelper.SePlayOneShot( m_VoiceFile );
 			yield return new WaitForSeconds(fDuration);
-			if (s_SubMode == def.eSubMode.OneChar) {
+			if (s_SubMode == def.eSubMode.One) {
 				yield return new WaitForSeconds(0.25f);
 			
 				// RBるちゅのおと
@@ -1102,7 +1102,7 @@ public class ScenePlay : MonoBehaviour
 			GameObject tex = m_StringPanel.transform.FindChild(i.ToString()).gameObject;
 			bool	bIsHintObj	= false;
 			
-			if (s_SubMode == def.eSubMode.OneChar) {
+			if (s_SubMode == def.eSubMode.One) {
 				// In one-character mode only the first occurrence of the target letter gets an
 				// input frame; later repeats of that letter stay plain copybook glyphs.
 				if ((false == bIsHintSet) && p_Str[i] == p_TargetChar) {

@@ -16,6 +16,9 @@ public class SoundHelper : MonoBehaviour
 		Seikai,			///< 正解
 	};
 	
+	// Track numbers by category, for SePlay (track 0 is the BGM's).
+	public static class eCategory { public const int System = 1; }
+
 	public AudioClip TouchStart = null;	///< タッチ開始
 	public AudioClip TouchMove = null;	///< タッチ中
 	public AudioClip TouchEnd = null;	///< タッチ終了

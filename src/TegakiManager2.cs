@@ -584,7 +584,7 @@ public class TegakiManager2 : MonoBehaviour
         char ReconChar = m_ReconStr[0];
 
         char charTarget;
-        if (m_SubMode == def.eSubMode.Single)
+        if (m_SubMode == def.eSubMode.One)
             charTarget = m_TargetChar;
         else
             charTarget = m_TargetString[m_nCurrentInputAreaNo];
@@ -594,7 +594,7 @@ public class TegakiManager2 : MonoBehaviour
             if (m_OnRecognizedSingle != null)
                 m_OnRecognizedSingle(m_nCurrentInputAreaNo, charTarget);
 
-            if (m_SubMode == def.eSubMode.Single)
+            if (m_SubMode == def.eSubMode.One)
             {
                 if (m_OnRecognized != null)
                     m_OnRecognized(m_TargetString);
@@ -629,7 +629,7 @@ public class TegakiManager2 : MonoBehaviour
             {
                 // A single-character screen uses one box for every target, so the box maps to the
                 // current area index, not to 0.
-                if (m_BoudingBoxes.Count == 1 && m_SubMode == def.eSubMode.Single)
+                if (m_BoudingBoxes.Count == 1 && m_SubMode == def.eSubMode.One)
                     return m_nCurrentInputAreaNo;
 
                 return i;

@@ -401,7 +401,7 @@ public class TitleSelectModePanel : MonoBehaviour
 					TADebug.Log(eTAG, "Already Purchased");
 
 					//	プロパティに書き出し、デバイスを終了しても状態が復帰するようにする
-					Config.Set( Config.eProperty.bPurchased, p_Product.productId, true );
+					Config.Set( Config.eProperty.bPurchased, GameDefinitions.productIndexGet( p_Product.productId ), true );
 					PurchaseCheck();
 					
 					UIDialog.Create(m_Panel, -1.0f, GameDefinitions.c_PrefabPath+"DialogAlert", UIDialog.eType.Alert,

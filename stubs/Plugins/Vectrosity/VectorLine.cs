@@ -1,0 +1,79 @@
+// Stand-in for Vectrosity's VectorLine (namespace Vectrosity): a line keeps the points array it is
+// given (the caller's own array, so writes to it show in points2), its draw range and end cap.
+// Nothing is drawn.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Vectrosity
+{
+	public enum LineType { Continuous }
+	public enum Joins { Weld }
+	public enum EndCap { Mirror }
+
+	public class VectorLine
+	{
+		// End caps registered by name (SetEndCap).
+		static readonly Dictionary<string, EndCap> s_EndCaps = new Dictionary<string, EndCap>();
+
+		public string name;
+		public Vector2[] points2;
+		public Material material;
+		public float lineWidth;
+		public LineType lineType;
+		public Joins joins;
+		public int minDrawIndex;
+		public int maxDrawIndex;
+		public int drawEnd;
+
+		string m_EndCap;
+		public string endCap
+		{
+			get { return m_EndCap; }
+			set
+			{
+				if (!string.IsNullOrEmpty(value) && !s_EndCaps.ContainsKey(value))
+				{
+					Debug.LogError("VectorLine: no end cap " + value);
+					return;
+				}
+				m_EndCap = value;
+			}
+		}
+
+		public VectorLine(string lineName, Vector2[] linePoints, Material lineMaterial, float width, LineType type, Joins joinType)
+		{
+			name = lineName;
+			points2 = linePoints;
+			material = lineMaterial;
+			lineWidth = width;
+			lineType = type;
+			joins = joinType;
+			maxDrawIndex = linePoints.Length - 1;
+		}
+
+		public void ZeroPoints()
+		{
+			System.Array.Clear(points2, 0, points2.Length);
+		}
+
+		// Nothing is drawn.
+		public void Draw()
+		{
+		}
+
+		public static void Destroy(ref VectorLine line)
+		{
+			line = null;
+		}
+
+		public static void SetEndCap(string capName, EndCap type, Material capMaterial, params Texture2D[] textures)
+		{
+			s_EndCaps[capName] = type;
+		}
+
+		public static void RemoveEndCap(string capName)
+		{
+			s_EndCaps.Remove(capName);
+		}
+	}
+}
