@@ -753,6 +753,7 @@ public class TegakiManager2 : MonoBehaviour
         {
             if (m_OnRecognizeError != null)
                 m_OnRecognizeError("Error");
+            return;
         }
 
         // JSON化

@@ -260,7 +260,7 @@ public class Player
 	static int Px(float v) { return (int)Math.Round(v, MidpointRounding.AwayFromZero); }
 
 	// The screen: each active object with its path; widgets with their text or sprite, alpha and
-	// rectangle on the screen; colliders' touch areas; control values; the device alert.
+	// rectangle on the screen; colliders' touch areas; covers' alpha; control values; the device alert.
 	public string Show()
 	{
 		var sb = new StringBuilder();
@@ -282,6 +282,8 @@ public class Player
 			var box = go.GetComponent<BoxCollider>();
 			if (box != null && box.enabled && cam != null && w == null)
 				sb.Append(" touch=").Append(ScreenRect(cam, go.transform, box.center, box.size));
+			MaterialColorSet cover = go.GetComponent<MaterialColorSet>();
+			if (cover != null) sb.AppendFormat(Inv, " color-alpha={0:0.##}", cover.color.a);
 			UIPanel panel = go.GetComponent<UIPanel>();
 			if (panel != null) sb.AppendFormat(Inv, " panel-alpha={0:0.##}", panel.alpha);
 			UICheckbox check = go.GetComponent<UICheckbox>();

@@ -128,15 +128,18 @@ namespace UnityEngine
         static double Len(AudioClip c, float pitch) => c.length / Math.Max(0.01, Math.Abs(pitch));
         public bool isPlaying =>
             (playing && clip != null && (loop || Time.time < endTime)) || Time.time < oneShotEnd;
+        // What is heard goes to the log, as "[sound] name".
         public void Play()
         {
             playing = clip != null;
-            if (playing) endTime = Time.time + Len(clip, pitch);
+            if (playing) { endTime = Time.time + Len(clip, pitch); Debug.Log("[sound] " + clip.name); }
         }
         public void Stop() { playing = false; oneShotEnd = 0; }
         public void PlayOneShot(AudioClip c)
         {
-            if (c != null) oneShotEnd = Math.Max(oneShotEnd, Time.time + Len(c, pitch));
+            if (c == null) return;
+            oneShotEnd = Math.Max(oneShotEnd, Time.time + Len(c, pitch));
+            Debug.Log("[sound] " + c.name);
         }
     }
 
