@@ -138,6 +138,7 @@ public class PlayTests
 		Assert.True(MovieScale(p) < large * 0.8f);
 		Assert.Contains("UI Root/UIPanel panel-alpha=1", p.Show());
 		Assert.Equal(0, Focused(p));
+		Assert.Matches(@"\[sound\] letter_a\n(.*\n)*\[sound\] word_apple\n", log.ToString());	// the voices
 	});
 
 	[Fact]
@@ -146,8 +147,10 @@ public class PlayTests
 		// Normal: a frame on every letter of APPLE, the first one waiting.
 		Assert.Equal(5, Frames(p).Count);
 		Assert.Equal(0, Focused(p));
+		int heard = log.Length;
 		Assert.True(Takes(p, A));
 		Assert.Equal(1, Focused(p));
+		Assert.Contains("[sound] letter_a\n", log.ToString(heard, log.Length - heard));	// says the letter
 		// A wrong letter leaves the frame waiting (Clear takes its ink away).
 		Assert.False(Takes(p, X));
 		Assert.True(p.Tap("ClearButton"));
@@ -185,9 +188,11 @@ public class PlayTests
 		Assert.DoesNotContain("Result =", log.ToString());
 
 		// A miss: the teacher's NG, then back to writing the same word.
+		int heard = log.Length;
 		Assert.True(p.Tap("SaitenButton"));
 		p.Wait(0.5f);
 		Assert.NotNull(p.Find("SenseiNG(Clone)"));
+		Assert.Contains("[sound] SE003_take02_01\n[sound] eg030\n", log.ToString(heard, log.Length - heard));	// its sounds
 		Assert.Null(p.Find("SaitenButton"));
 		p.Wait(3);
 		Assert.Null(p.Find("SenseiNG(Clone)"));

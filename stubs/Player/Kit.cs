@@ -83,7 +83,7 @@ public static class Kit
 		root = Obj("UI Root", null);
 		Add<UIRoot>(root, r => { r.scalingStyle = global::UIRoot.Scaling.FixedSize; r.manualHeight = 768; });
 		GameObject camGo = Obj("Camera", root, 0, 0, -1000);
-		Camera cam = Add<Camera>(camGo, c => { c.orthographic = true; c.orthographicSize = 1; });
+		Camera cam = Add<Camera>(camGo, c => c.orthographicSize = 1);
 		Add<UICamera>(camGo);
 		return cam;
 	}

@@ -127,7 +127,7 @@ public static class Scenes
 		// Writing: touches are taken through the UI camera on a screen-wide collider behind the
 		// buttons; the screen camera (pixel units, placed by TegakiManager2) shows movies and ink.
 		GameObject screenCam = Obj("ScreenCamera", null);
-		Camera sc = Add<Camera>(screenCam, c => { c.orthographic = true; c.orthographicSize = Screen.height / 2f; });
+		Camera sc = Add<Camera>(screenCam, c => c.orthographicSize = Screen.height / 2f);
 		Add<AutoScreenSize>(screenCam);
 		GameObject tegaki = Obj("TegakiManager", root, 0, 0, 50);
 		Box(tegaki, 768f * Screen.width / Screen.height, 768);

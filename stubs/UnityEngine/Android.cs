@@ -20,7 +20,6 @@ namespace UnityEngine
         internal AndroidJavaObject(object target) { this.target = target; type = target.GetType(); }
 
         public void Call(string method, params object[] args) => Invoke(method, args, false);
-        public T Call<T>(string method, params object[] args) => Wrap<T>(Invoke(method, args, false));
         public T CallStatic<T>(string method, params object[] args) => Wrap<T>(Invoke(method, args, true));
         public void Dispose() { }
         public override string ToString() => "AndroidJavaObject(" + type?.FullName + ")";

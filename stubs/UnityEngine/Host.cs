@@ -96,7 +96,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform { Android = 11 }
     public enum SystemLanguage { English = 10, Japanese = 22 }
-    public enum ThreadPriority { BelowNormal = 1, High = 4 }
+    public enum ThreadPriority { High = 4 }
 
     public class AsyncOperation : YieldInstruction
     {
@@ -108,7 +108,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+        public static ThreadPriority backgroundLoadingPriority { get; set; }
         public static SystemLanguage systemLanguage
         {
             get

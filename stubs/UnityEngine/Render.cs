@@ -10,13 +10,12 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true; // every camera maps orthographically
-        public float orthographicSize = 5, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
+        // Every camera maps orthographically.
+        public float orthographicSize = 5, nearClipPlane = 0.3f;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        [NonSerialized] float? aspectSet;
 
         // The camera fills the screen.
-        public float aspect { get => aspectSet ?? (float)Screen.width / Screen.height; set => aspectSet = value; }
+        public float aspect => (float)Screen.width / Screen.height;
         public void Render() { }
 
         // View space ignores the camera's scale, as Unity's view matrix does.
@@ -175,7 +174,6 @@ namespace UnityEngine
                 if (!ownMesh) { sharedMesh = sharedMesh == null ? new Mesh() : (Mesh)Object.Instantiate(sharedMesh); ownMesh = true; }
                 return sharedMesh;
             }
-            set { sharedMesh = value; ownMesh = false; }
         }
     }
 

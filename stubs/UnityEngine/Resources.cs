@@ -62,8 +62,8 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; set; }
+        public int height { get; set; }
     }
 
     public class Texture2D : Texture
@@ -85,29 +85,22 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
 
         // Length from the RIFF header: data size / (rate * channels * bytes per sample).
         internal static AudioClip FromWav(byte[] d)
         {
             var c = new AudioClip();
-            int bits = 16;
+            int channels = 0, frequency = 0, bits = 16;
             for (int i = 12; i + 8 <= d.Length;)
             {
                 string id = Encoding.ASCII.GetString(d, i, 4);
                 int size = BitConverter.ToInt32(d, i + 4);
-                if (id == "fmt ") { c.channels = BitConverter.ToInt16(d, i + 10); c.frequency = BitConverter.ToInt32(d, i + 12); bits = BitConverter.ToInt16(d, i + 22); }
+                if (id == "fmt ") { channels = BitConverter.ToInt16(d, i + 10); frequency = BitConverter.ToInt32(d, i + 12); bits = BitConverter.ToInt16(d, i + 22); }
                 else if (id == "data")
                 {
                     size = Math.Min(size, d.Length - i - 8);
-                    int frame = Math.Max(1, c.channels * bits / 8);
-                    c.samples = size / frame;
-                    c.length = c.frequency > 0 ? (float)c.samples / c.frequency : 0;
+                    int frame = Math.Max(1, channels * bits / 8);
+                    c.length = frequency > 0 ? (float)(size / frame) / frequency : 0;
                     break;
                 }
                 i += 8 + size + (size & 1);
@@ -119,8 +112,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1;
-        public bool loop, mute;
+        public float pitch = 1;
+        public bool loop;
         public int priority = 128;
         [NonSerialized] bool playing;
         [NonSerialized] double endTime, oneShotEnd;
@@ -156,7 +149,6 @@ namespace UnityEngine
             try { bytes = File.ReadAllBytes(Uri.UnescapeDataString(url.Substring(7))); }
             catch (Exception e) { error = e.Message; }
         }
-        public string text => bytes == null ? "" : new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF');
         public Texture2D texture
         {
             get { var t = new Texture2D(8, 8); if (bytes != null) t.LoadImage(bytes); return t; }
@@ -165,9 +157,9 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static readonly SortedDictionary<string, object> values = new SortedDictionary<string, object>(StringComparer.Ordinal);
+        static readonly SortedDictionary<string, int> values = new SortedDictionary<string, int>(StringComparer.Ordinal);
 
-        // File format: one "key<TAB>type<TAB>value" line per key, key and strings URI-escaped.
+        // File format: one "key<TAB>i<TAB>value" line per key (the game keeps only ints), key URI-escaped.
         internal static void Load()
         {
             values.Clear();
@@ -175,11 +167,7 @@ namespace UnityEngine
             foreach (var line in File.ReadAllLines(Host.PrefsPath))
             {
                 var p = line.Split('\t');
-                if (p.Length != 3) continue;
-                string k = Uri.UnescapeDataString(p[0]);
-                if (p[1] == "i") values[k] = int.Parse(p[2], CultureInfo.InvariantCulture);
-                else if (p[1] == "f") values[k] = float.Parse(p[2], CultureInfo.InvariantCulture);
-                else values[k] = Uri.UnescapeDataString(p[2]);
+                if (p.Length == 3 && p[1] == "i") values[Uri.UnescapeDataString(p[0])] = int.Parse(p[2], CultureInfo.InvariantCulture);
             }
         }
 
@@ -188,21 +176,12 @@ namespace UnityEngine
             if (Host.PrefsPath == null) return;
             var sb = new StringBuilder();
             foreach (var kv in values)
-            {
-                string t = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                string v = kv.Value is string s ? Uri.EscapeDataString(s)
-                    : kv.Value is int i ? i.ToString(CultureInfo.InvariantCulture) : ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture);
-                sb.Append(Uri.EscapeDataString(kv.Key)).Append('\t').Append(t).Append('\t').Append(v).Append('\n');
-            }
+                sb.Append(Uri.EscapeDataString(kv.Key)).Append("\ti\t").Append(kv.Value.ToString(CultureInfo.InvariantCulture)).Append('\n');
             File.WriteAllText(Host.PrefsPath, sb.ToString());
         }
 
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static int GetInt(string key, int def = 0) => values.TryGetValue(key, out var v) && v is int i ? i : def;
-        public static float GetFloat(string key, float def = 0) => values.TryGetValue(key, out var v) && v is float f ? f : def;
-        public static string GetString(string key, string def = "") => values.TryGetValue(key, out var v) && v is string s ? s : def;
+        public static int GetInt(string key, int def = 0) => values.TryGetValue(key, out var v) ? v : def;
         public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static void SetString(string key, string value) => values[key] = value ?? "";
     }
 }

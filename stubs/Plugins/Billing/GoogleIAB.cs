@@ -67,13 +67,4 @@ public static class GoogleIAB
 	{
 		s_bSupported = supported;
 	}
-
-	// Back to the unpaid store.
-	public static void testReset()
-	{
-		s_bSupported = true;
-		s_Products.Clear();
-		s_Owned.Clear();
-		s_nPurchaseResponse = 6;
-	}
 }

@@ -4,11 +4,11 @@ using UnityEngine;
 public static class NGUIMath
 {
 	// World bounds of the widgets on active objects at and under t: each widget covers the unit
-	// square of its transform. With no widget: a zero-size box at t's position.
+	// square of its transform. With no widget: t's position. Callers read only the centre.
 	public static Bounds CalculateAbsoluteWidgetBounds(Transform t)
 	{
 		UIWidget[] ws = t.GetComponentsInChildren<UIWidget>();
-		if (ws.Length == 0) return new Bounds(t.position, Vector3.zero);
+		if (ws.Length == 0) return new Bounds { center = t.position };
 		Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
 		Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
 		foreach (UIWidget w in ws)
@@ -20,7 +20,7 @@ public static class NGUIMath
 				max = Vector3.Max(max, p);
 			}
 		}
-		return new Bounds((min + max) * 0.5f, max - min);
+		return new Bounds { center = (min + max) * 0.5f };
 	}
 }
 
@@ -32,7 +32,7 @@ public class Localization : MonoBehaviour
 
 	public string currentLanguage;
 
-	// The scene's Localization, or one made on first use on a kept object named "Localization".
+	// Made on first use on a kept object named "Localization" (no scene holds one).
 	public static Localization instance
 	{
 		get
@@ -45,10 +45,5 @@ public class Localization : MonoBehaviour
 			}
 			return mInst;
 		}
-	}
-
-	void Awake()
-	{
-		if (mInst == null) mInst = this;
 	}
 }

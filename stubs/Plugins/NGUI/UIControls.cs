@@ -11,7 +11,6 @@ public class UIButtonMessage : MonoBehaviour
 	public GameObject target;
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
-	public bool includeChildren = false;
 
 	void OnPress(bool isPressed)
 	{
@@ -27,12 +26,7 @@ public class UIButtonMessage : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(functionName)) return;
 		GameObject to = target != null ? target : gameObject;
-		if (includeChildren)
-		{
-			foreach (Transform t in to.GetComponentsInChildren<Transform>())
-				t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		}
-		else to.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		to.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
 

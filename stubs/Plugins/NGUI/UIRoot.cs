@@ -4,22 +4,16 @@ using UnityEngine;
 
 public class UIRoot : MonoBehaviour
 {
-	public enum Scaling { PixelPerfect, FixedSize }
+	// Every root of the game is fixed-size: its height is manualHeight whatever the screen.
+	public enum Scaling { FixedSize }
 
-	public Scaling scalingStyle = Scaling.PixelPerfect;
+	public Scaling scalingStyle = Scaling.FixedSize;
 	public int manualHeight = 720;
+	// Only kept as set: a fixed-size root does not clamp to them.
 	public int minimumHeight = 320;
 	public int maximumHeight = 1536;
 
-	// FixedSize: manualHeight. PixelPerfect: the screen's height, kept within minimum/maximum.
-	public int activeHeight
-	{
-		get
-		{
-			if (scalingStyle == Scaling.FixedSize) return Mathf.Max(2, manualHeight);
-			return Mathf.Max(2, Mathf.Min(maximumHeight, Mathf.Max(minimumHeight, Screen.height)));
-		}
-	}
+	public int activeHeight { get { return Mathf.Max(2, manualHeight); } }
 
 	void Awake() { Rescale(); }
 	void Update() { Rescale(); }

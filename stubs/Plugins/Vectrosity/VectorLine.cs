@@ -13,14 +13,9 @@ namespace Vectrosity
 	public class VectorLine
 	{
 		// End caps registered by name (SetEndCap).
-		static readonly Dictionary<string, EndCap> s_EndCaps = new Dictionary<string, EndCap>();
+		static readonly HashSet<string> s_EndCaps = new HashSet<string>();
 
-		public string name;
 		public Vector2[] points2;
-		public Material material;
-		public float lineWidth;
-		public LineType lineType;
-		public Joins joins;
 		public int minDrawIndex;
 		public int maxDrawIndex;
 		public int drawEnd;
@@ -31,7 +26,7 @@ namespace Vectrosity
 			get { return m_EndCap; }
 			set
 			{
-				if (!string.IsNullOrEmpty(value) && !s_EndCaps.ContainsKey(value))
+				if (!string.IsNullOrEmpty(value) && !s_EndCaps.Contains(value))
 				{
 					Debug.LogError("VectorLine: no end cap " + value);
 					return;
@@ -42,12 +37,7 @@ namespace Vectrosity
 
 		public VectorLine(string lineName, Vector2[] linePoints, Material lineMaterial, float width, LineType type, Joins joinType)
 		{
-			name = lineName;
 			points2 = linePoints;
-			material = lineMaterial;
-			lineWidth = width;
-			lineType = type;
-			joins = joinType;
 			maxDrawIndex = linePoints.Length - 1;
 		}
 
@@ -68,7 +58,7 @@ namespace Vectrosity
 
 		public static void SetEndCap(string capName, EndCap type, Material capMaterial, params Texture2D[] textures)
 		{
-			s_EndCaps[capName] = type;
+			s_EndCaps.Add(capName);
 		}
 
 		public static void RemoveEndCap(string capName)

@@ -1,6 +1,6 @@
 // Stand-in for iTween: tweens an object's position or scale over time. Each tween is an iTween
 // component added to the tweened object; it runs in Update with Time.deltaTime and removes itself
-// at the end. Keys: position, x, y, z, scale, islocal, time, delay, easetype, looptype, oncomplete,
+// at the end. Keys: position, y, scale, islocal, time, delay, easetype, looptype, oncomplete,
 // oncompletetarget (default: the tweened object), oncompleteparams.
 using System;
 using System.Collections;
@@ -9,7 +9,7 @@ using UnityEngine;
 public class iTween : MonoBehaviour
 {
 	public enum EaseType { linear, easeOutExpo, easeInCubic, easeOutCubic, easeOutQuart, easeInBack, easeInCirc, easeOutBounce }
-	public enum LoopType { none, loop, pingPong }
+	public enum LoopType { none, pingPong }
 
 	enum Kind { Move, Scale, Punch }
 
@@ -80,14 +80,12 @@ public class iTween : MonoBehaviour
 		else transform.position = v;
 	}
 
-	// The value named by the arguments: a whole vector, or x/y/z replacing parts of `basis`.
+	// The value named by the arguments: a whole vector, or y replacing that part of `basis`.
 	Vector3 Target(Vector3 basis)
 	{
 		string key = kind == Kind.Move ? "position" : kind == Kind.Scale ? "scale" : "amount";
 		if (args.Contains(key)) return (Vector3)args[key];
-		if (args.Contains("x")) basis.x = Convert.ToSingle(args["x"]);
 		if (args.Contains("y")) basis.y = Convert.ToSingle(args["y"]);
-		if (args.Contains("z")) basis.z = Convert.ToSingle(args["z"]);
 		return basis;
 	}
 
@@ -115,9 +113,9 @@ public class iTween : MonoBehaviour
 		}
 		else
 		{
-			// Next pass: keep the time past this one; pingPong runs it backwards.
+			// pingPong: the next pass runs backwards, keeping the time past this one.
 			elapsed = delay + (elapsed - delay - time);
-			if (loop == LoopType.pingPong) reverse = !reverse;
+			reverse = !reverse;
 		}
 		if (args.Contains("oncomplete"))
 		{
