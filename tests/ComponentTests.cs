@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -10,33 +11,14 @@ public class ComponentTests
 {
 	// ---- helpers ----
 
-	// Builds a scene of the test's own objects; they wake together when it returns, as a scene's do.
-	static void Scene(Action build)
+	// Builds a scene of the test's own objects (with the log captured); they wake together when it
+	// returns, as a scene's do.
+	static StringBuilder Scene(Action build)
 	{
+		StringBuilder log = Game.Capture();
 		Host.RegisterScene("test", build);
 		Host.LoadScene("test");
-	}
-
-	// NGUI's tap as the player gives it: press, a frame, release and click.
-	static void Tap(GameObject go)
-	{
-		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Frame();
-		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Host.Frame();
-	}
-
-	// One finger down at the first point, through the others, up at the last (a frame each).
-	static void Stroke(params Vector2[] pts)
-	{
-		for (int i = 0; i < pts.Length; i++)
-		{
-			Host.SetInput(new[] { new Touch(0, pts[i], i == 0 ? TouchPhase.Began : TouchPhase.Moved) }, pts[i], true);
-			Host.Frame();
-		}
-		Host.SetInput(new[] { new Touch(0, pts[pts.Length - 1], TouchPhase.Ended) }, pts[pts.Length - 1], false);
-		Host.Frame();
+		return log;
 	}
 
 	// Records the messages that the components under test send.
@@ -51,17 +33,10 @@ public class ComponentTests
 		void onRev() { Heard.Add("rev"); }
 	}
 
-	static Ear EarOn(GameObject go) { return Kit.Add<Ear>(go); }
-
 	static void Near(Color want, Color got)
 	{
 		Assert.True(Math.Abs(want.r - got.r) < 2e-3f && Math.Abs(want.g - got.g) < 2e-3f && Math.Abs(want.b - got.b) < 2e-3f
 			&& Math.Abs(want.a - got.a) < 2e-3f, "want " + want + " got " + got);
-	}
-
-	static int Lines(System.Text.StringBuilder log, string line)
-	{
-		return log.ToString().Split('\n').Count(l => l.TrimEnd('\r') == line);
 	}
 
 	// ---- issue 3 ----
@@ -82,7 +57,7 @@ public class ComponentTests
 		Host.RunSeconds(0.2f);
 		Assert.Equal(new[] { UIDialog.eStatus.Opened }, heard);
 
-		Tap(GameUtils.FindTransform("OKButton", dlg.transform).gameObject);
+		Player.Click(GameUtils.FindTransform("OKButton", dlg.transform).gameObject);
 		Assert.Equal(UIDialog.eStatus.OKDidPush, heard[1]);
 		Assert.NotNull(GameObject.Find("DialogYesNo(Clone)"));
 		Host.RunSeconds(0.6f);
@@ -93,8 +68,7 @@ public class ComponentTests
 
 	[Fact]
 	public void Title_menu_close_reports_MenuClosed_to_the_scene() => Fresh.Run(() => {
-		Player p = Game.Start(out _);
-		p.Wait(4);   // the title opens its menu
+		Player p = Game.Menu(out _);
 		GameObject menu = p.Find("MenuPanel");
 		Assert.Equal(-200f, menu.transform.localPosition.y, 2);
 		// The scene holds the next panel until the menu says it has closed.
@@ -126,23 +100,11 @@ public class ComponentTests
 		Assert.Equal(new Vector3(-200, 0, 0), ka.transform.localPosition);
 	});
 
-	// Title -> first free mode -> Easy -> first drill, until writing starts.
-	static Player ToFirstDrill(int w, int h)
-	{
-		Player p = Game.Start(out _, w, h);
-		foreach (string b in new[] { "StartButton", "00AlphabetLButton", "EasyButton", "A-E" })
-		{
-			p.Wait(b == "StartButton" ? 4 : 2);
-			Assert.True(p.Tap(b), b);
-		}
-		p.Wait(6);
-		return p;
-	}
-
-	// The play scene's first input frame.
+	// The play scene's first input frame (first drill at Easy, once writing has started).
 	static void FrameRectHoldsFrameCentre(int w, int h)
 	{
-		Player p = ToFirstDrill(w, h);
+		Player p = Game.Menu(out _, w, h);
+		Game.ToDrill(p, "EasyButton");
 		GameObject frame = p.Find("StringPanel/0(Clone)");
 		Camera cam = ((ScenePlay)UnityEngine.Object.FindObjectOfType(typeof(ScenePlay))).uiCamera.GetComponent<Camera>();
 		Vector3 c = cam.WorldToScreenPoint(frame.transform.position);
@@ -164,7 +126,8 @@ public class ComponentTests
 
 	[Fact]
 	public void Focused_input_frame_keeps_blinking_between_its_two_reds() => Fresh.Run(() => {
-		Player p = ToFirstDrill(1024, 768);
+		Player p = Game.Menu(out _);
+		Game.ToDrill(p, "EasyButton");
 		UITexture frame = p.Find("StringPanel/0(Clone)").GetComponent<UITexture>();
 		var reds = new List<float>();
 		for (int i = 0; i < 90; i++)
@@ -188,7 +151,6 @@ public class ComponentTests
 
 	[Fact]
 	public void TegakiManager_draws_strokes_on_its_collider_recognizes_and_clears() => Fresh.Run(() => {
-		Game.Capture();
 		TegakiManager tm = null;
 		Scene(() => {
 			Camera sc = Kit.Add<Camera>(Kit.Obj("ScreenCamera", null, 512, 384, -10), c => c.orthographicSize = 384);
@@ -206,9 +168,9 @@ public class ComponentTests
 		Transform lineRoot = GameObject.Find("Lines").transform;
 		UILabel result = GameObject.Find("Result").GetComponent<UILabel>();
 		// "A": two legs, then the bar; then a stroke on another collider, which draws nothing.
-		Stroke(new Vector2(400, 250), new Vector2(438, 350), new Vector2(476, 450), new Vector2(514, 350), new Vector2(552, 250));
-		Stroke(new Vector2(435, 340), new Vector2(476, 340), new Vector2(517, 340));
-		Stroke(new Vector2(100, 100), new Vector2(150, 150), new Vector2(200, 200));
+		Player.Stroke(new Vector2(400, 250), new Vector2(438, 350), new Vector2(476, 450), new Vector2(514, 350), new Vector2(552, 250));
+		Player.Stroke(new Vector2(435, 340), new Vector2(476, 340), new Vector2(517, 340));
+		Player.Stroke(new Vector2(100, 100), new Vector2(150, 150), new Vector2(200, 200));
 		Assert.Equal(2, lineRoot.childCount);
 
 		tm.onReconStart(null);
@@ -227,38 +189,36 @@ public class ComponentTests
 
 	[Fact]
 	public void LWFTest_logs_size_and_Top_restarts_Next_steps() => Fresh.Run(() => {
-		var log = Game.Capture();
-		Scene(() => Kit.Add<LWFTest>(Kit.Obj("LWFTest", null), l => l.lwfName = "lwf/apple"));
+		StringBuilder log = Scene(() => Kit.Add<LWFTest>(Kit.Obj("LWFTest", null), l => l.lwfName = "lwf/apple"));
 		Host.Frame();
 		Assert.Contains("Size = 720, 480", log.ToString());
 		Host.RunSeconds(2.1f);
-		Assert.Equal(1, Lines(log, "appeal_end"));   // the appeal played
+		Assert.Equal(1, Game.Lines(log, "appeal_end"));   // the appeal played
 
 		Host.ClickGui("Top");
 		Host.RunSeconds(1.9f);
-		Assert.Equal(1, Lines(log, "appeal_end"));
+		Assert.Equal(1, Game.Lines(log, "appeal_end"));
 		Host.RunSeconds(0.2f);
-		Assert.Equal(2, Lines(log, "appeal_end"));
+		Assert.Equal(2, Game.Lines(log, "appeal_end"));
 
 		// Top and Next together: frame 1, stopped; then Next steps one frame a press up to 59.
 		Host.ClickGui("Top");
 		Host.ClickGui("Next");
 		Host.RunSeconds(3);
 		int presses = 0;
-		while (Lines(log, "appeal_end") == 2 && presses < 100) { Host.ClickGui("Next"); Host.Frame(); presses++; }
+		while (Game.Lines(log, "appeal_end") == 2 && presses < 100) { Host.ClickGui("Next"); Host.Frame(); presses++; }
 		Assert.Equal(58, presses);
 	});
 
 	[Fact]
 	public void TouchManager_sends_touches_and_the_mouse_to_its_target() => Fresh.Run(() => {
-		Game.Capture();
 		Ear ear = null, own = null;
 		Scene(() => {
 			Camera cam = Kit.Add<Camera>(Kit.Obj("Camera", null));
-			ear = EarOn(Kit.Obj("Target", null));
+			ear = Kit.Add<Ear>(Kit.Obj("Target", null));
 			Kit.Add<TouchManager>(Kit.Obj("TM", null), t => { t.camera = cam; t.Target = ear.gameObject; });
 			GameObject self = Kit.Obj("TMSelf", null);   // no target: it tells itself
-			own = EarOn(self);
+			own = Kit.Add<Ear>(self);
 			Kit.Add<TouchManager>(self, t => t.camera = cam);
 		});
 		void Touch(float x, TouchPhase ph, int id = 0) { Host.SetInput(new[] { new Touch(id, new Vector2(x, 20), ph) }, Vector3.zero, false); Host.Frame(); }
@@ -274,7 +234,6 @@ public class ComponentTests
 
 	[Fact]
 	public void AutoScreenSize_sets_the_root_height_or_the_camera_size() => Fresh.Run(() => {
-		Game.Capture();
 		Host.SetScreen(1280, 720);
 		Scene(() => {
 			Kit.Add<AutoScreenSize>(Kit.Add<UIRoot>(Kit.Obj("Root", null)).gameObject);
@@ -290,7 +249,6 @@ public class ComponentTests
 
 	[Fact]
 	public void UIRootScale_keeps_its_layout_inside_the_screen() => Fresh.Run(() => {
-		Game.Capture();
 		Host.SetScreen(1024, 768);
 		Scene(() => Kit.Add<UIRootScale>(Kit.Add<UIRoot>(Kit.Obj("Root", null)).gameObject));
 		Host.Frame();
@@ -307,7 +265,6 @@ public class ComponentTests
 
 	[Fact]
 	public void UIAutoLayout_stretches_and_aligns_its_sprites() => Fresh.Run(() => {
-		Game.Capture();
 		Host.SetScreen(1024, 768);
 		Scene(() => {
 			UIRoot r = Kit.Add<UIRoot>(Kit.Obj("Root", null), x => x.manualHeight = 768);
@@ -330,10 +287,9 @@ public class ComponentTests
 
 	[Fact]
 	public void ReverseMode_turns_once_per_change_and_flips_anchors() => Fresh.Run(() => {
-		Game.Capture();
 		Ear ear = null;
 		Scene(() => {
-			ear = EarOn(Kit.Obj("Ear", null));
+			ear = Kit.Add<Ear>(Kit.Obj("Ear", null));
 			GameObject w = Kit.Obj("Widget", null);
 			Kit.Add<UIAnchor>(w, a => { a.side = UIAnchor.Side.TopLeft; a.relativeOffset = new Vector2(0.1f, 0.2f); });
 			Kit.Add<ReverseMode>(w, r => { r.onChangeTarget = ear.gameObject; r.onChangeMethod = "onRev"; });
@@ -363,7 +319,6 @@ public class ComponentTests
 
 	[Fact]
 	public void MeshTest_builds_a_unit_quad_of_two_triangles() => Fresh.Run(() => {
-		Game.Capture();
 		Scene(() => Kit.Add<MeshTest>(Kit.Obj("Quad", null)));
 		Host.Frame();
 		GameObject q = GameObject.Find("Quad");
@@ -375,7 +330,6 @@ public class ComponentTests
 
 	[Fact]
 	public void LoadingIconRotation_steps_45_degrees_each_tenth_of_a_second() => Fresh.Run(() => {
-		Game.Capture();
 		Scene(() => Kit.Add<LoadingIconRotation>(Kit.Obj("Icon", null)));
 		Transform icon = GameObject.Find("Icon").transform;
 		for (int k = 1; k <= 24; k++)
@@ -397,7 +351,6 @@ public class ComponentTests
 
 	[Fact]
 	public void MaterialColorSet_shows_its_colour_and_fades() => Fresh.Run(() => {
-		Game.Capture();
 		MaterialColorSet set = null;
 		Scene(() => {
 			GameObject go = Kit.Obj("Fade", null);
@@ -427,7 +380,6 @@ public class ComponentTests
 
 	[Fact]
 	public void AutoDestroy_after_its_time_and_DontDestroy_outlives_a_scene_load() => Fresh.Run(() => {
-		Game.Capture();
 		Scene(() => {
 			Kit.Add<AutoDestroy>(Kit.Obj("Timed", null), a => a.Timer = 0.5f);
 			Kit.Add<DontDestroy>(Kit.Obj("Kept", null));
@@ -446,7 +398,6 @@ public class ComponentTests
 
 	[Fact]
 	public void UISliceImageButton_swaps_colours_while_pressed() => Fresh.Run(() => {
-		Game.Capture();
 		Color bg = new Color(0.8f, 0.2f, 0.4f, 1), text = new Color(0.1f, 0.3f, 0.5f, 1), outline = new Color(0.5f, 0.5f, 0.5f, 1);
 		GameObject Button(string name, Action<UISliceImageButton> set)
 		{
@@ -481,16 +432,15 @@ public class ComponentTests
 
 	[Fact]
 	public void UIButtonLongpress_sends_after_its_hold_or_on_a_click() => Fresh.Run(() => {
-		Game.Capture();
 		Ear ear = null, self = null;
 		GameObject hold = null, tip = null, click = null;
 		Scene(() => {
-			ear = EarOn(Kit.Obj("Ear", null));
+			ear = Kit.Add<Ear>(Kit.Obj("Ear", null));
 			tip = Kit.Obj("Tip", null);
 			hold = Kit.Obj("Hold", null);
 			Kit.Add<UIButtonLongpress>(hold, l => { l.target = ear.gameObject; l.functionName = "onDo"; l.tooltip = tip; });
 			click = Kit.Obj("Click", null);
-			self = EarOn(click);
+			self = Kit.Add<Ear>(click);
 			Kit.Add<UIButtonLongpress>(click, l => { l.enableLongpress = false; l.functionName = "onDo"; });
 		});
 		Host.Frame();
@@ -510,7 +460,7 @@ public class ComponentTests
 		// A press let go too soon sends nothing.
 		hold.SendMessage("OnPress", true);
 		Host.RunSeconds(1);
-		Tap(hold);
+		Player.Click(hold);
 		Host.RunSeconds(3);
 		Assert.Single(ear.Heard);
 
@@ -523,10 +473,9 @@ public class ComponentTests
 
 	[Fact]
 	public void UIButtonShortcutKey_key_acts_as_the_button() => Fresh.Run(() => {
-		Game.Capture();
 		Ear ear = null;
 		Scene(() => {
-			ear = EarOn(Kit.Obj("Ear", null));
+			ear = Kit.Add<Ear>(Kit.Obj("Ear", null));
 			GameObject b = Kit.Obj("Return", null);
 			Kit.Message(b, ear.gameObject, "onDo");
 			Kit.Add<UIButtonShortcutKey>(b);
@@ -545,7 +494,6 @@ public class ComponentTests
 
 	[Fact]
 	public void UIButtonSoundHelper_plays_its_sound_on_its_trigger() => Fresh.Run(() => {
-		Game.Capture();
 		GameObject b = null;
 		Scene(() => {
 			Kit.SoundHelperObj();
@@ -564,7 +512,6 @@ public class ComponentTests
 
 	[Fact]
 	public void UIScrollBarArrow_steps_the_bar_by_one_hidden_row() => Fresh.Run(() => {
-		Game.Capture();
 		UIScrollBar bar = null;
 		Scene(() => {
 			GameObject a = Kit.Obj("Arrows", null);
@@ -577,13 +524,13 @@ public class ComponentTests
 		Host.Frame();
 		GameObject upB = GameObject.Find("Up"), downB = GameObject.Find("Down");
 		// Ten rows, four shown: six steps of 1/6.
-		Tap(downB);
+		Player.Click(downB);
 		Assert.Equal(1f / 6, bar.scrollValue, 4);
-		Tap(upB); Tap(upB);
+		Player.Click(upB); Player.Click(upB);
 		Assert.Equal(0f, bar.scrollValue);
-		for (int i = 0; i < 7; i++) Tap(downB);
+		for (int i = 0; i < 7; i++) Player.Click(downB);
 		Assert.Equal(1f, bar.scrollValue);
-		Tap(upB);
+		Player.Click(upB);
 		Assert.Equal(5f / 6, bar.scrollValue, 4);
 	});
 }

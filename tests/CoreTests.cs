@@ -35,12 +35,7 @@ public class CoreTests
 
 	[Fact]
 	public void ScenePush_then_ScenePop_returns_to_the_first_scene() => Fresh.Run(() => {
-		Prefabs.Register();
-		Host.RegisterScene("title", () => new GameObject("InTitle"));
-		Host.RegisterScene("select", () => new GameObject("InSelect"));
-		Host.LoadScene("title");
-		GameSystem.Create(def.Scene.TITLE);
-		Host.Frame();
+		SystemTests.Scenes();
 
 		bool loaded = false;
 		GameSystem.ScenePush(def.Scene.SELECT, () => loaded = true);

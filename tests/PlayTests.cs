@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // The play scene (SCOPE jobs 11-17) through the player, and the rules those jobs rest on.
 public class PlayTests
@@ -20,12 +21,6 @@ public class PlayTests
 
 	// ---- helpers ----
 
-	// Taps each, as a person would, waiting two seconds after each.
-	static void Go(Player p, params string[] names)
-	{
-		foreach (string n in names) { Assert.True(p.Tap(n), n); p.Wait(2); }
-	}
-
 	// The options panel from the menu: the given player commands, then OK.
 	static void Options(Player p, params string[] commands)
 	{
@@ -34,15 +29,12 @@ public class PlayTests
 		Go(p, "OKButton");
 	}
 
-	// Title -> (options) -> Start -> capital letters -> difficulty -> drill A-E; returns once the
-	// first question's movie has shrunk and writing has started.
+	// Title -> (options) -> drill A-E at that difficulty, once writing has started.
 	static Player Drill(out StringBuilder log, string difficulty, params string[] options)
 	{
-		Player p = Game.Start(out log);
-		p.Wait(4);
+		Player p = Menu(out log);
 		if (options.Length > 0) Options(p, options);
-		Go(p, "StartButton", "00AlphabetLButton", difficulty, "A-E");
-		p.Wait(3);
+		ToDrill(p, difficulty);
 		return p;
 	}
 
@@ -80,7 +72,7 @@ public class PlayTests
 				if (turned) { u = 1 - u; w = 1 - w; }
 				pts.Add(new Vector2(r.x + u * r.width, r.y + w * r.height));
 			}
-			p.Stroke(pts.ToArray());
+			Player.Stroke(pts.ToArray());
 		}
 	}
 
@@ -114,8 +106,7 @@ public class PlayTests
 
 	[Fact]
 	public void Job11_question_shows_movie_copybook_and_the_target_frame_then_writing_starts() => Fresh.Run(() => {
-		Player p = Game.Start(out StringBuilder log);
-		p.Wait(4);
+		Player p = Menu(out StringBuilder log);
 		Go(p, "StartButton", "00AlphabetLButton", "EasyButton", "A-E");
 		p.Wait(1);
 		// A's word APPLE: its movie loaded and playing large; the copybook glyphs, A's half shown.
@@ -305,8 +296,7 @@ public class PlayTests
 		// Level 1: 3 candidates.
 		HomeToMenu(p);
 		Options(p, "slide HanteiLevelSlider 0.5");
-		Go(p, "StartButton", "00AlphabetLButton", "EasyButton", "A-E");
-		p.Wait(3);
+		ToDrill(p, "EasyButton");
 		Assert.False(Takes(p, A4));
 		Assert.True(p.Tap("ClearButton"));
 		Assert.True(Takes(p, A3));
@@ -314,8 +304,7 @@ public class PlayTests
 		p.Wait(10);
 		HomeToMenu(p);
 		Options(p, "slide HanteiLevelSlider 1");
-		Go(p, "StartButton", "00AlphabetLButton", "EasyButton", "A-E");
-		p.Wait(3);
+		ToDrill(p, "EasyButton");
 		Assert.False(Takes(p, A2));
 	});
 

@@ -48,7 +48,7 @@ public class PluginTests
 	public void DrawVectorLine_keeps_each_finished_stroke_in_its_group_and_scales_a_group() => Fresh.Run(() => {
 		Game.Capture();
 		var d = new GameObject("DrawPath").AddComponent<DrawVectorLine>();
-		d.lineMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+		d.lineMaterial = Kit.Mat();
 		Host.Frame();
 		d.drawEnable = true;
 

@@ -9,7 +9,7 @@ using Xunit;
 public class SystemTests
 {
 	// Three scenes, each marked by one object; the title loaded and GameSystem made.
-	static void Scenes()
+	internal static void Scenes()
 	{
 		Game.Capture();
 		Prefabs.Register();

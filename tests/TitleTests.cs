@@ -10,17 +10,9 @@ public class TitleTests
 	const string Set2L = "jp.co.zaldevik.mojigakien.item.alphabet001";	// mode 4, index 4
 	const string Set2S = "jp.co.zaldevik.mojigakien.item.alphabet002";	// mode 5, index 5
 
-	// The title with its menu open (and ready for taps).
-	static Player Menu(out StringBuilder log)
-	{
-		Player p = Game.Start(out log);
-		p.Wait(4);
-		return p;
-	}
-
 	static Player Modes(out StringBuilder log)
 	{
-		Player p = Menu(out log);
+		Player p = Game.Menu(out log);
 		Assert.True(p.Tap("StartButton"));
 		p.Wait(2);
 		return p;
@@ -28,10 +20,17 @@ public class TitleTests
 
 	static Player Options(out StringBuilder log)
 	{
-		Player p = Menu(out log);
+		Player p = Game.Menu(out log);
 		Assert.True(p.Tap("OptionButton"));
 		p.Wait(1);
 		return p;
+	}
+
+	// A hold just past the three seconds that start a purchase, and a second for what it opens.
+	static void LongPress(Player p, string mode)
+	{
+		Assert.True(p.Hold(mode, 3.1f));
+		p.Wait(1);
 	}
 
 	static void Tap(Player p, string name, float wait = 1.5f)
@@ -50,14 +49,6 @@ public class TitleTests
 	}
 
 	static string Crown(Player p, string drill) { return p.Find(drill).transform.Find("Icon").GetComponent<UISprite>().spriteName; }
-
-	// How many log lines read exactly this.
-	static int CountLines(StringBuilder log, string line)
-	{
-		int n = 0;
-		foreach (string l in log.ToString().Split('\n')) if (l.Trim() == line) n++;
-		return n;
-	}
 
 	static Transform Cover() { return GameObject.Find("Loading(Clone)").transform; }
 
@@ -78,7 +69,7 @@ public class TitleTests
 			for (int i = 1; i < tracks.Length; i++) if (sound < 0 && tracks[i].isPlaying) sound = Time.time;
 			if (Shows(p, "StartButton")) menu = Time.time;
 		}
-		Assert.Equal(4, CountLines(log, "onLoaded"));	// the background and the three title movies
+		Assert.Equal(4, Game.Lines(log, "onLoaded"));	// the background and the three title movies
 		Assert.InRange(loaded, 0, 0.2f);
 		Assert.False(Cover().Find("Icon").GetComponent<UISprite>().enabled);
 		Assert.InRange(sound - loaded, 0.9f, 1.1f);	// the menu sound halfway
@@ -128,8 +119,7 @@ public class TitleTests
 		GoogleIAB.testAddProduct(Set1, "ABC words 1", "¥120");
 		GoogleIAB.testSetPurchaseResponse(0);
 		Player p = Modes(out _);
-		Assert.True(p.Hold("02AlphabetLA1Button", 3.1f));
-		p.Wait(1);
+		LongPress(p, "02AlphabetLA1Button");
 		Assert.Equal("Confirm", p.Find("TitleLabel").GetComponent<UILabel>().text);
 		Assert.Equal("Buy ABC words 1 for ¥120?", Message(p));
 		Assert.True(Shows(p, "No"));
@@ -193,7 +183,7 @@ public class TitleTests
 
 	[Fact]
 	public void Options_show_the_saved_settings_and_OK_saves_them() => Fresh.Run(() => {
-		Player p = Menu(out _);
+		Player p = Game.Menu(out _);
 		Config.Set(Config.eProperty.bPenMode, false);
 		Config.Set(Config.eProperty.bDisableRotate, false);
 		Config.Set(Config.eProperty.nHanteiLevel, 2);
@@ -253,14 +243,14 @@ public class TitleTests
 
 	[Fact]
 	public void Help_opens_the_web_page() => Fresh.Run(() => {
-		Player p = Menu(out StringBuilder log);
+		Player p = Game.Menu(out StringBuilder log);
 		Tap(p, "HelpButton", 0.1f);
 		Assert.Contains("[webview] http://www.studio.example/mojigaki/", log.ToString());
 	});
 
 	[Fact]
 	public void Back_key_on_the_menu_covers_the_screen_and_quits() => Fresh.Run(() => {
-		Player p = Menu(out _);
+		Player p = Game.Menu(out _);
 		p.Key("Escape");
 		Assert.True(Cover().Find("Fade").GetComponent<BoxCollider>().enabled);
 		Assert.False(Cover().Find("Icon").GetComponent<UISprite>().enabled);	// no spinner
@@ -286,8 +276,7 @@ public class TitleTests
 	[Fact]
 	public void Unpaid_store_has_nothing_to_sell_or_restore() => Fresh.Run(() => {
 		Player p = Modes(out _);
-		Assert.True(p.Hold("02AlphabetLA1Button", 3.1f));
-		p.Wait(1);
+		LongPress(p, "02AlphabetLA1Button");
 		Assert.Equal("Google Play cannot be used.", Message(p));
 		Assert.False(Shows(p, "CancelButton"));
 		Tap(p, "OK", 1);
@@ -305,8 +294,7 @@ public class TitleTests
 		GoogleIAB.testSetBillingSupported(false);
 		GoogleIAB.testAddProduct(Set1, "ABC words 1", "¥120");
 		Player p = Modes(out _);
-		Assert.True(p.Hold("02AlphabetLA1Button", 3.1f));
-		p.Wait(1);
+		LongPress(p, "02AlphabetLA1Button");
 		Assert.Equal("Google Play cannot be used.", Message(p));
 		Tap(p, "OK", 1);
 		Tap(p, "ReturnButton", 3);
@@ -320,8 +308,7 @@ public class TitleTests
 		GoogleIAB.testAddProduct(Set2L, "ABC words 2", "¥120");
 		GoogleIAB.testSetPurchaseResponse(7);
 		Player p = Modes(out _);
-		Assert.True(p.Hold("04AlphabetLA2Button", 3.1f));
-		p.Wait(1);
+		LongPress(p, "04AlphabetLA2Button");
 		Tap(p, "Yes", 1);
 		Assert.Equal("You already own this item.", Message(p));
 		Assert.False(Shows(p, "04AlphabetLA2Button/yen"));
@@ -335,13 +322,11 @@ public class TitleTests
 	public void Declined_or_failed_purchase_keeps_the_mode_locked() => Fresh.Run(() => {
 		GoogleIAB.testAddProduct(Set1, "ABC words 1", "¥120");
 		Player p = Modes(out _);
-		Assert.True(p.Hold("02AlphabetLA1Button", 3.1f));
-		p.Wait(1);
+		LongPress(p, "02AlphabetLA1Button");
 		Tap(p, "No", 1);
 		Assert.Null(Message(p));
 
-		Assert.True(p.Hold("02AlphabetLA1Button", 3.1f));
-		p.Wait(1);
+		LongPress(p, "02AlphabetLA1Button");
 		Tap(p, "Yes", 1);
 		Assert.Equal("The purchase failed.\npurchase failed:6:Error", Message(p));
 		Tap(p, "OK", 1);

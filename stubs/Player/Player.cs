@@ -14,10 +14,9 @@ public class Player
 
 	// The script given on the command line (null: standard input).
 	public string ScriptPath { get; private set; }
-	bool m_bQuit;
 
 	// True once `quit` ran or the game asked to quit.
-	public bool Ended { get { return m_bQuit || Host.QuitRequested; } }
+	public bool Ended { get { return Host.QuitRequested; } }
 
 	// Sets the screen and the prefs file (null: kept in memory only), then loads the title.
 	public Player(int width = 1024, int height = 768, string prefsPath = null)
@@ -51,8 +50,7 @@ public class Player
 	// Throws ArgumentException for an unknown command or a missing object.
 	public string Run(string commandLine)
 	{
-		int hash = commandLine.IndexOf('#');
-		string line = (hash >= 0 ? commandLine.Substring(0, hash) : commandLine).Trim();
+		string line = Uncomment(commandLine);
 		if (line.Length == 0) return "";
 		int sp = line.IndexOf(' ');
 		string cmd = sp < 0 ? line : line.Substring(0, sp);
@@ -84,6 +82,13 @@ public class Player
 		throw new ArgumentException("unknown command " + cmd);
 	}
 
+	// The line without its "#" comment, trimmed.
+	static string Uncomment(string line)
+	{
+		int hash = line.IndexOf('#');
+		return (hash >= 0 ? line.Substring(0, hash) : line).Trim();
+	}
+
 	static float Num(string s)
 	{
 		float f;
@@ -100,24 +105,29 @@ public class Player
 
 	// NGUI's tap on an object: press, a frame, release and click. False (nothing sent) when another
 	// collider lies over it where the finger would land (a dialog, the loading cover).
-	public bool Tap(string name) { return Press(name, 1f / 30f); }
+	public bool Tap(string name) { return Hold(name, 1f / 30f); }
 
 	// A long press: press, that many seconds of frames, release and click (NGUI clicks on release
 	// however long the press was; UIButtonLongpress ignores that click when it took the long press).
-	public bool Hold(string name, float seconds) { return Press(name, seconds); }
-
-	bool Press(string name, float seconds)
+	public bool Hold(string name, float seconds)
 	{
 		GameObject go = Find(name);
 		if (go == null) throw new ArgumentException("no active object " + name);
 		GameObject cover = Cover(go);
 		if (cover != null) { m_Cover = PathOf(cover); return false; }
+		Click(go, seconds);
+		return true;
+	}
+
+	// NGUI's click on an object as a finger gives it, whatever covers it: press, that many seconds
+	// of frames (at least one), release and click, then a frame.
+	public static void Click(GameObject go, float seconds = 1f / 30f)
+	{
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		Host.RunSeconds(Math.Max(seconds, 1f / 30f));
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		Host.Frame();
-		return true;
 	}
 
 	// What UICamera's raycast would hit first at the object's collider centre, when not the object.
@@ -136,7 +146,7 @@ public class Player
 
 	// One finger (id 0) down at the first point, moved through the others one frame each, up at the
 	// last; the simulated mouse follows. Screen pixels, origin bottom left.
-	public void Stroke(params Vector2[] points)
+	public static void Stroke(params Vector2[] points)
 	{
 		if (points.Length == 0) return;
 		for (int i = 0; i < points.Length; i++)
@@ -183,7 +193,6 @@ public class Player
 	public void Quit()
 	{
 		if (!Host.QuitRequested) Application.Quit();
-		m_bQuit = true;
 	}
 
 	// ---- finding and printing ----
@@ -308,8 +317,7 @@ public class Player
 		string line;
 		while (!p.Ended && (line = input.ReadLine()) != null)
 		{
-			int hash = line.IndexOf('#');
-			string cmd = (hash >= 0 ? line.Substring(0, hash) : line).Trim();
+			string cmd = Uncomment(line);
 			if (cmd.Length == 0) continue;
 			Console.WriteLine("> " + cmd);
 			try

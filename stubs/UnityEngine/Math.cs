@@ -138,7 +138,7 @@ namespace UnityEngine
         public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
         public override string ToString() =>
-            $"(x:{x.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}, y:{y.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}, width:{width.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}, height:{height.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)})";
+            string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
 
     public struct Bounds

@@ -314,9 +314,10 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (par != null) p = par.InverseTransformPoint(p);
-            p = Quaternion.Inverse(lr) * (p - lp);
-            return new Vector3(Div(p.x, ls.x), Div(p.y, ls.y), Div(p.z, ls.z));
+            return Div(Quaternion.Inverse(lr) * (p - lp), ls);
         }
+        // Per axis; a zero scale gives 0.
+        static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z));
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         // Unity 4: assigning parent keeps the world position, rotation and scale.
@@ -336,7 +337,7 @@ namespace UnityEngine
                     par = value;
                     par?.kids.Add(this);
                     position = wp; rotation = wr;
-                    ls = par == null ? ws : new Vector3(Div(ws.x, par.lossyScale.x), Div(ws.y, par.lossyScale.y), Div(ws.z, par.lossyScale.z));
+                    ls = par == null ? ws : Div(ws, par.lossyScale);
                 });
             }
         }

@@ -264,8 +264,9 @@ namespace jp.co.tryants.unity.plugin
             var groups = Split(strokes, boxes, out List<float> boxHeights);
             // Without boxes the tallest character of a line stands for the cap height, if it is clearly
             // taller than the shortest; a lone character or an even line has no size reference.
-            float lineHeight = groups.Max(InkHeight);
-            if (boxes.Count > 0 || lineHeight < 1.3f * groups.Min(InkHeight))
+            float[] heights = groups.Select(InkHeight).ToArray();
+            float lineHeight = heights.Max();
+            if (boxes.Count > 0 || lineHeight < 1.3f * heights.Min())
                 lineHeight = 0;
 
             var text = new StringBuilder();
@@ -273,7 +274,7 @@ namespace jp.co.tryants.unity.plugin
             for (int g = 0; g < groups.Count; g++)
             {
                 Pt[] cloud = Cloud(groups[g]);
-                float h = InkHeight(groups[g]);
+                float h = heights[g];
                 var ranked = allowed
                     .Select(t => new { t.Ch, Cost = CloudDistance(cloud, t.Cloud) + SizeCost(t, h, boxes.Count > 0 ? boxHeights[g] : 0, lineHeight) })
                     .GroupBy(x => x.Ch, (ch, xs) => new { Ch = ch, Cost = xs.Min(x => x.Cost) })

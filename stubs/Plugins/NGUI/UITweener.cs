@@ -25,10 +25,9 @@ public abstract class UITweener : MonoBehaviour
 		}
 		else if (mFactor > 1f || mFactor < 0f)
 		{
+			// Once: stops at the end it reached.
 			mFactor = Mathf.Clamp01(mFactor);
-			Sample(mFactor);
 			enabled = false;
-			return;
 		}
 		Sample(mFactor);
 	}
