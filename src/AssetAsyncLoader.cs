@@ -150,9 +150,9 @@ public class AssetAsyncLoader : MonoBehaviour {
 			//*** Resourceからロード
 			if( m_Place == ePlace.Resource ){
 				TextAsset text = (TextAsset)Resources.Load( m_FileName, m_Type );
-				// The text case hands over the raw bytes, not the TextAsset, so callers always
-				// receive a byte array.
-				m_Delegate( text.bytes ); 
+				// The text case hands over the raw bytes, not the TextAsset; a missing file gives
+				// null, as the texture case does.
+				m_Delegate( text != null ? text.bytes : null ); 
 			}
 			//*** StreamingAsset からロード
 			else if( m_Place == ePlace.StramingAsset ){
@@ -165,9 +165,13 @@ public class AssetAsyncLoader : MonoBehaviour {
 				}
 				else
 				{
-					// Unlike the texture branch, there is no catch here: a missing file throws,
-					// the delegate is never called, and the loader object is never destroyed.
-					byte[] bytes = File.ReadAllBytes(fp);
+					// As in the texture branch, a failed read is logged and null is handed over.
+					byte[] bytes = null;
+					try{
+						bytes = File.ReadAllBytes(fp);
+					}catch( System.Exception ex ){
+						TADebug.LogError(eTAG, "AssetAsynLoader Error(read)"+ex.ToString());
+					}
 					m_Delegate( bytes );
 				}
 			}

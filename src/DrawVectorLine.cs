@@ -149,8 +149,8 @@ public class DrawVectorLine : MonoBehaviour {
 				previousVec = vec;
 			}
 		}
-		// When the mouse is up, the line is completed
-		else if (p_nTouchStatus == -1)
+		// When the mouse is up, the line is completed (if one was ever started)
+		else if (p_nTouchStatus == -1 && line != null)
 		{
 			Line_End();
 		}

@@ -267,9 +267,8 @@ public class GameSystem : def {
     //-------------------------------------------------------------------
     public static void SceneMove(def.Scene sceneNo, OnSceneLoadComplete onComplete)
     {
-        if (m_SceneStack.Count > 0){
-            // Pops until sceneNo itself is removed; if sceneNo is not on the stack, this throws
-            // once the stack is empty.
+        if (m_SceneStack.Contains(sceneNo)){
+            // Pops until sceneNo itself is removed; a scene not on the stack leaves it as it is.
             while((int)m_SceneStack.Pop() != (int)sceneNo) {}
         }
         SceneLoad(sceneNo, onComplete);

@@ -28,10 +28,9 @@ public class HandReconManager : MonoBehaviour
 		// 既にシーン上に生成されているかチェック
 		if (null != s_Instance)
 		{
-			s_Instance.m_OnCreated = p_Delegate;
 			// The callback is put off by one frame so it runs after the caller has received the
-			// returned instance.
-			s_Instance.StartCoroutine("OnAlreadyCreated");
+			// returned instance, and until the plugin is ready; Init_Exec calls the first caller's.
+			s_Instance.StartCoroutine("OnAlreadyCreated", p_Delegate);
 			return	s_Instance;
 		}
 	
@@ -57,11 +56,13 @@ public class HandReconManager : MonoBehaviour
 	}
 
 	// フレーム待ちして、初期化済だったら、通知
-	IEnumerator OnAlreadyCreated()
+	IEnumerator OnAlreadyCreated(OnCreated p_Delegate)
 	{
 		yield return 0;
-		if( null != m_OnCreated )
-			m_OnCreated();
+		while( !m_bInit )
+			yield return 0;
+		if( null != p_Delegate )
+			p_Delegate();
 	}
 
 	void Awake()
@@ -78,7 +79,7 @@ public class HandReconManager : MonoBehaviour
 		StartCoroutine("Init_Exec");
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		if(m_HandReconObject != null)
 		{
@@ -99,6 +100,7 @@ public class HandReconManager : MonoBehaviour
 
 		Debug.Log("HandReconManager::Start() A");
 		m_HandReconObject = cHandReconClass.CallStatic<AndroidJavaObject>("instance");
+		cHandReconClass.Dispose();
 		Debug.Log("HandReconManager::Start() B m_HandReconObject="+m_HandReconObject);
 							  
 		m_HandReconObject.Call("onCreate");

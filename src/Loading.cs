@@ -192,8 +192,8 @@ public class Loading : MonoBehaviour
 		s_Instance.m_bActive = true;
 		s_Instance.m_fAlpha = p_bIsHalf ? 0.5f : 1f;
 		// Calling Update directly applies the flip in this frame instead of waiting for the next
-		// one.
-		s_Instance.Update();
+		// one; before Start has run, the flip waits for the first frame.
+		if (s_Instance.m_FadeColorSet != null) s_Instance.Update();
 	}
 	
 	/**
@@ -207,6 +207,6 @@ public class Loading : MonoBehaviour
 		
 		s_Instance.m_bActive = false;
 		// Does nothing if the overlay was never created.
-		s_Instance.Update();
+		if (s_Instance.m_FadeColorSet != null) s_Instance.Update();
 	}
 }

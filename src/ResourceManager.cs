@@ -110,11 +110,9 @@ public class ResourceManager : MonoBehaviour
 		
 		// すでに同じプレハブが存在したら削除
 		if (array.ContainsKey (prefabName)) {
-			GameObject prefab = (GameObject)array [prefabName];
-			// Destroys the prefab asset itself, so instances made from it lose their source.
-			DestroyImmediate(prefab);
-			Resources.UnloadAsset(prefab);
+			// Only the cache lets go of the prefab; the engine frees the asset once nothing uses it.
 			array.Remove(prefabName);
+			Resources.UnloadUnusedAssets();
 		}
 	}
 	/** プレハブ削除
@@ -125,8 +123,6 @@ public class ResourceManager : MonoBehaviour
 		foreach ( Hashtable g in s_ResourceGroup.Values )
 		{
 			if ( g.ContainsValue( prefab ) ) {
-				DestroyImmediate(prefab);
-				Resources.UnloadAsset(prefab);
 				foreach ( DictionaryEntry e in g ) {
 					// Compares by reference; the break is needed because a Hashtable cannot be
 					// changed while it is being enumerated.
@@ -135,6 +131,7 @@ public class ResourceManager : MonoBehaviour
 						break;
 					}
 				}
+				Resources.UnloadUnusedAssets();
 				break;
 			}
 		}
@@ -148,15 +145,10 @@ public class ResourceManager : MonoBehaviour
 		// グループのハッシュテーブル読み込み
 		System.Collections.Hashtable array = GroupHashtableGet(groupNo);
 		
-		// Entries are keyed by name, so Remove(p) with the prefab as the key removes nothing.
-		foreach (GameObject p in array.Values)
-		{
-			// 存在したら削除
-			array.Remove(p);
-			DestroyImmediate(p);
-			Resources.UnloadAsset(p);
-		}
+		// The cache lets go of each prefab; the engine frees them once nothing uses them.
+		array.Clear();
 		s_ResourceGroup.Remove(groupNo);
+		Resources.UnloadUnusedAssets();
 	}
 	
 	/** モンスターグループのプレハブを削除
@@ -200,10 +192,12 @@ public class ResourceManager : MonoBehaviour
 		string path = Path.Combine( Application.streamingAssetsPath, p_FileNameWithoutExt + ".png" );
 
 		// On platforms where streamingAssetsPath is a URL, such as Android jar paths, WWW is used;
-		// the texture is read right away without waiting for the download.
+		// the texture is taken once the read is done.
 		if (path.Contains ("://")) {
-			WWW www = new WWW(path);
-			return www.texture;
+			using (WWW www = new WWW(path)) {
+				while (!www.isDone) {}
+				return www.texture;
+			}
 		} else {
 			// imagedata
 			byte[] image = System.IO.File.ReadAllBytes(path);

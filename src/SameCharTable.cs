@@ -60,7 +60,7 @@ public class SameCharTable
             return true;
         }
 
-        string s = (string)m_Table[p_SrcChar + ""];
+        string s = m_Table.ContainsKey(p_SrcChar + "") ? (string)m_Table[p_SrcChar + ""] : null;
         if(s == null)
         {
             TADebug.Log(eTAG, "SameChar no key");

@@ -359,7 +359,8 @@ public class ScenePlay : MonoBehaviour
 						stPos.y = kScrSize.y - stPos.y;
 					}
 
-					if (m_LWFRect.Contains (stPos)) {
+					// Only the touch's first frame, as the mouse reacts only on its press.
+					if (touch.phase == TouchPhase.Began && m_LWFRect.Contains (stPos)) {
 						bIsHitLWF = true;
 					}
 				} else if (Input.GetMouseButtonDown (0)) {
@@ -1197,7 +1198,7 @@ public class ScenePlay : MonoBehaviour
 					TADebug.Log (eTAG, "boundingBoxes " + rc.ToString ());
 
 					UITexture uiInputTex = input.GetComponent<UITexture>();
-					uiTex.shader = Shader.Find("Unlit/Transparent Colored");
+					uiInputTex.shader = Shader.Find("Unlit/Transparent Colored");
 					m_InputFrameTexture.Add (uiInputTex);
 					uiInputTex.color = Color.black;
 				}
@@ -1235,10 +1236,12 @@ public class ScenePlay : MonoBehaviour
 					a_Sc /= c_InputFrameScaling;
 					m_InputFrameTexture[a_nIndex1].transform.localScale = a_Sc;
 				}
-				if (m_CopybookTexture[a_nIndex1] != null) {
-					Vector3 a_Sc = m_CopybookTexture[a_nIndex1].transform.localScale;
+				// The glyph that the focus enlarged: the target's place in the word when one is set.
+				int nCopybookCharIndex = (m_nCurrentCharIndexInStr != -1) ? m_nCurrentCharIndexInStr : a_nIndex1;
+				if (m_CopybookTexture[nCopybookCharIndex] != null) {
+					Vector3 a_Sc = m_CopybookTexture[nCopybookCharIndex].transform.localScale;
 					a_Sc /= c_InputCopybookScaling;
-					m_CopybookTexture[a_nIndex1].transform.localScale = a_Sc;
+					m_CopybookTexture[nCopybookCharIndex].transform.localScale = a_Sc;
 				}
 				
 				// 複数文字対応
@@ -1287,8 +1290,9 @@ public class ScenePlay : MonoBehaviour
 					m_InputFrameTexture[a_nIndex1].transform.localScale	= a_ScaleOvg;
 					m_InputFrameTexture[a_nIndex1].enabled				= false;
 				}
-				if (m_CopybookTexture[a_nIndex1] != null) {
-					m_CopybookTexture[a_nIndex1].transform.localScale = a_ScaleOvg;
+				int nCopybookCharIndex = (m_nCurrentCharIndexInStr != -1) ? m_nCurrentCharIndexInStr : a_nIndex1;
+				if (m_CopybookTexture[nCopybookCharIndex] != null) {
+					m_CopybookTexture[nCopybookCharIndex].transform.localScale = a_ScaleOvg;
 				}
 
 				TweenColor tc = m_InputFrameTexture[a_nIndex1].gameObject.GetComponent<TweenColor>();

@@ -125,9 +125,9 @@ public class SceneTitle : MonoBehaviour
 
     void Update()
     {
-        // GetKey stays true on every frame the key is held, so the exit coroutine can be started
-        // more than once; m_bAppExiting only stops further events.
-        if (m_bExitEnable && !m_bDialogOpening && Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape))
+        // GetKey stays true on every frame the key is held; once exit has begun it is not started
+        // again.
+        if (m_bExitEnable && !m_bDialogOpening && !m_bAppExiting && Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape))
         {
             m_bAppExiting = true;
             StartCoroutine("AppExit_Exec");
@@ -182,6 +182,7 @@ public class SceneTitle : MonoBehaviour
                 selectModePanel.Close();
                 break;
             case eEvent.SelectModeClosed:
+                if (m_NextEvent != eEvent.None) Event(m_NextEvent);
                 break;
             case eEvent.SelectModeRedraw:
                 if (selectModePanel != null) selectModePanel.PurchaseCheck();

@@ -14,12 +14,14 @@ public class SenseiComp : MonoBehaviour {
 	OnCompleted m_OnCompleted;
 	
 	bool m_bAppealStart;
+	Vector3 m_StampScale;
 	
 	public OnCompleted onCompleted{set{m_OnCompleted=value;}}
 	
 	// Use this for initialization
 	void Start () {
 		m_bAppealStart = false;
+		m_StampScale = stampSp.transform.localScale;
 		VisibilitySet( false );
 	}
 	
@@ -41,6 +43,8 @@ public class SenseiComp : MonoBehaviour {
 	IEnumerator Appeal_Exec()
 	{
 		VisibilitySet( true );
+		// A repeated Appeal starts again from the stamp's own size, not from where the last tween was.
+		stampSp.transform.localScale = m_StampScale;
 		iTween.ScaleFrom(stampSp.gameObject, 
 			iTween.Hash("scale", stampSp.transform.localScale * 2.0f, "time", 2, "easetype", iTween.EaseType.easeInCirc, "looptype", iTween.LoopType.none));
 		// Alpha is set to zero first so the fade runs from invisible up to full over one second

@@ -200,17 +200,16 @@ public class SoundHelper : MonoBehaviour
 	 */
 	public static void SePlay ( int p_nTrackNo, eType p_No, float p_Pitch, bool p_bMultiplex )
 	{
+		// A missing clip is found before a track is taken, so no playing sound is stopped for it.
+		if ((AudioClip)m_Clips [p_No] == null) {
+			Debug.LogError ("SePlay Error. AudioCLip is null");
+			return;
+		}
 		// 再生するトラック番号取得
 		AudioSource Track = SeTrackGet( p_nTrackNo, (AudioClip)m_Clips [p_No], p_bMultiplex );
 		
 		// 該当クリップをセット
 		Track.clip = (AudioClip)m_Clips [p_No];
-		// When the clip is null the lookup can still stop and take over a track before bailing
-		// out.
-		if (Track.clip == null) {
-			Debug.LogError ("SePlay Error. AudioCLip is null");
-			return;
-		}
 		Track.loop = false;
 		Track.pitch = p_Pitch;
 

@@ -67,8 +67,11 @@ public class TegakiManager : MonoBehaviour
 			Ray		ray = screenCamera.ScreenPointToRay( Input.touches[0].position );
 
 			RaycastHit	hit;
-			if ( Physics.Raycast( ray.origin, ray.direction, out hit, Mathf.Infinity ) &&
-				 (hit.collider == gameObject.collider) )
+			// An end is taken wherever the finger is lifted, so a stroke that left the collider
+			// is still closed.
+			if ( ( Physics.Raycast( ray.origin, ray.direction, out hit, Mathf.Infinity ) &&
+				 (hit.collider == gameObject.collider) ) ||
+				 touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled )
 			{
 				switch( touch.phase )
 				{
@@ -210,6 +213,7 @@ public class TegakiManager : MonoBehaviour
 			m_LineRender = null;
 		}
 		m_Lines.Clear();
+		m_bFull = false;
 	}
 
 	//-------------------------------------------------------------------

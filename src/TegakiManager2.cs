@@ -446,11 +446,11 @@ public class TegakiManager2 : MonoBehaviour
 
             RaycastHit hit;
             // If the ray first hits some other collider, such as a UI button over the writing
-            // area, this frame's touch event is dropped.
+            // area, this frame's begin or move is dropped; an end still ends the stroke.
             if (Physics.Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity) &&
                     (hit.collider != gameObject.collider))
             {
-                bEveryTouch_TouchEnded = bEveryTouch_TouchMoved = bEveryTouch_TouchBegan = false;
+                bEveryTouch_TouchMoved = bEveryTouch_TouchBegan = false;
             }
         }
 
@@ -576,8 +576,8 @@ public class TegakiManager2 : MonoBehaviour
         while (m_bRecognized == false)
             yield return 0;
 
-        // A null result means no match, so the area index is not advanced.
-        if (m_ReconStr == null)
+        // A null or blank result means no match, so the area index is not advanced.
+        if (string.IsNullOrEmpty(m_ReconStr))
             yield break;
 
         // Only the first recognized character is judged.
@@ -871,9 +871,9 @@ public class TegakiManager2 : MonoBehaviour
 
             char charTarget = m_TargetString[m_nCurrentInputAreaNo];
 
-            Debug.Log("TargetChar = " + charTarget + " / " + strMain[0] + ", HanteiLevel=" + nHanteiLevel);
+            Debug.Log("TargetChar = " + charTarget + " / " + strMain + ", HanteiLevel=" + nHanteiLevel);
 
-            if (strMain[0] != charTarget && jsonCandidates != null)
+            if ((strMain.Length == 0 || strMain[0] != charTarget) && jsonCandidates != null)
             {
                 LitJson.JsonData jsonCandidate = jsonCandidates[0];
 

@@ -110,12 +110,12 @@ public class TouchManager : MonoBehaviour
 					target.SendMessage("onTouchBegin", t, SendMessageOptions.DontRequireReceiver );
 				}else if( Input.GetMouseButtonUp(0) ){
 					// タッチ操作終了
-					t.phase = TouchPhase.Moved;
+					t.phase = TouchPhase.Ended;
 					target.SendMessage("onTouchEnd", t, SendMessageOptions.DontRequireReceiver );
 					// Clearing the flag ends the mouse stream until the next button-down.
 					m_bMouseInput = false;
 				}else if( Input.GetMouseButton(0) ){
-					t.phase = TouchPhase.Ended;
+					t.phase = TouchPhase.Moved;
 					target.SendMessage("onTouchPress", t, SendMessageOptions.DontRequireReceiver );
 				}
 				// Stored after sending so the next frame's delta covers exactly one frame.

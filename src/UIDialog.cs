@@ -354,6 +354,10 @@ public class UIDialog : MonoBehaviour{
 	/* ------------------- */
 	void	onOKButtonDidPush(){
 		Debug.Log("onOKButtonDidPush");
+		// Only an open dialog takes a push, as only an open dialog can be closed.
+		if( m_Status != eStatus.Opened ){
+			return;
+		}
 		if( m_Delegate != null ){
 			m_Delegate(this, eStatus.OKDidPush );
 		}
@@ -363,6 +367,9 @@ public class UIDialog : MonoBehaviour{
 	/* ------------------- */
 	void	onCancelButtonDidPush(){
 		Debug.Log("onCancelButtonDidPush");
+		if( m_Status != eStatus.Opened ){
+			return;
+		}
 		if( m_Delegate != null ){
 			m_Delegate(this, eStatus.CancelDidPush );
 		}
@@ -372,6 +379,9 @@ public class UIDialog : MonoBehaviour{
 	/* ------------------- */
 	void	onOtherButtonDidPush(){
 		Debug.Log("onOtherButtonDidPush");
+		if( m_Status != eStatus.Opened ){
+			return;
+		}
 		if( m_Delegate != null ){
 			m_Delegate(this, eStatus.OtherDidPush );
 		}

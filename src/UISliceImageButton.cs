@@ -122,15 +122,16 @@ public class UISliceImageButton : MonoBehaviour {
 		a = p_Color.a;
 		
 		float sum = 0.0f;
+		// sum is the largest channel plus the smallest.
 		if( r > g ){
-			sum += r;
+			sum += Mathf.Max( r, b );
 			if( g < b ){
 				sum += g;
 			}else{
 				sum += b;
 			}
 		}else{
-			sum += g;
+			sum += Mathf.Max( g, b );
 			if( r < b ){
 				sum += r;
 			}else{

@@ -26,8 +26,8 @@ public class ComponentTests
 	{
 		public List<string> Heard = new List<string>();
 		void onTouchBegin(TouchManager.TouchData t) { Heard.Add("begin " + t.position.x + "," + t.position.y + " d" + t.deltaPosition.x); }
-		void onTouchPress(TouchManager.TouchData t) { Heard.Add("press " + t.position.x + "," + t.position.y + " d" + t.deltaPosition.x); }
-		void onTouchEnd(TouchManager.TouchData t) { Heard.Add("end " + t.position.x + "," + t.position.y); }
+		void onTouchPress(TouchManager.TouchData t) { Heard.Add("press " + t.position.x + "," + t.position.y + " d" + t.deltaPosition.x + " " + t.phase); }
+		void onTouchEnd(TouchManager.TouchData t) { Heard.Add("end " + t.position.x + "," + t.position.y + " " + t.phase); }
 		void onTouchCancel(TouchManager.TouchData t) { Heard.Add("cancel " + t.fingerId); }
 		void onDo(GameObject sender) { Heard.Add("do " + sender.name); }
 		void onRev() { Heard.Add("rev"); }
@@ -52,13 +52,17 @@ public class ComponentTests
 			"Title", "Message", (s, st) => heard.Add(st));
 		Assert.Equal("Message", GameUtils.FindTransform("MessageLabel", dlg.transform).GetComponent<UILabel>().text);
 		dlg.Open();
-		Host.RunSeconds(0.4f);
-		Assert.Empty(heard);   // still sliding in
+		GameObject ok = GameUtils.FindTransform("OKButton", dlg.transform).gameObject;
+		Host.RunSeconds(0.3f);
+		Player.Click(ok);   // still sliding in: no push yet
+		Host.RunSeconds(0.1f);
+		Assert.Empty(heard);
 		Host.RunSeconds(0.2f);
 		Assert.Equal(new[] { UIDialog.eStatus.Opened }, heard);
 
-		Player.Click(GameUtils.FindTransform("OKButton", dlg.transform).gameObject);
+		Player.Click(ok);
 		Assert.Equal(UIDialog.eStatus.OKDidPush, heard[1]);
+		Player.Click(GameUtils.FindTransform("CancelButton", dlg.transform).gameObject);   // closing: ignored
 		Assert.NotNull(GameObject.Find("DialogYesNo(Clone)"));
 		Host.RunSeconds(0.6f);
 		Assert.Equal(new[] { UIDialog.eStatus.Opened, UIDialog.eStatus.OKDidPush, UIDialog.eStatus.Closed }, heard);
@@ -80,6 +84,13 @@ public class ComponentTests
 		Assert.False(menu.activeSelf);
 		Assert.Equal(-200f, menu.transform.localPosition.y, 2);
 		Assert.NotNull(p.Find("SelectDifPanel"));
+		// The mode panel's close does the same with its follow-up.
+		SceneTitle.instance.Event(SceneTitle.eEvent.SelectModeOpen);
+		p.Wait(2);
+		SceneTitle.instance.Event(SceneTitle.eEvent.SelectModeClose, SceneTitle.eEvent.MenuOpen);
+		p.Wait(2);
+		Assert.Null(p.Find("SelectModePanel"));
+		Assert.True(menu.activeSelf);
 	});
 
 	[Fact]
@@ -185,6 +196,37 @@ public class ComponentTests
 		tm.onReconStart(null);   // the recognizer holds no ink now: an empty answer
 		Host.RunSeconds(0.2f);
 		Assert.Equal("", result.text);
+
+		// A stroke lifted off the pad is still closed, so a clear takes it away.
+		Player.Stroke(new Vector2(600, 300), new Vector2(700, 300), new Vector2(800, 300));
+		Player.Stroke(new Vector2(400, 250), new Vector2(476, 450));
+		tm.onReconClear(null);
+		Host.Frame();
+		Assert.Equal(0, lineRoot.childCount);
+		// At the line limit nothing more is drawn; a clear makes room again.
+		for (int i = 0; i < 1025; i++) Player.Stroke(new Vector2(400, 250), new Vector2(476, 450));
+		tm.onReconClear(null);
+		Host.Frame();
+		Player.Stroke(new Vector2(400, 250), new Vector2(476, 450));
+		Player.Stroke(new Vector2(400, 250), new Vector2(476, 450));
+		Assert.Equal("Line1", lineRoot.GetChild(1).name);   // the first was closed and counted
+	});
+
+	[Fact]
+	public void SenseiComp_stamp_ends_at_its_size_when_appealed_again() => Fresh.Run(() => {
+		Game.Capture();
+		Prefabs.Register();
+		GameObject go = ResourceManager.PrefabLoadAndInstantiate(def.c_PrefabPath + "SenseiComp", ResourceManager.eGroup.GUI, Vector3.zero);
+		Host.Frame();
+		Transform stamp = go.GetComponent<SenseiComp>().stampSp.transform;
+		Vector3 size = stamp.localScale;
+		int done = 0;
+		go.GetComponent<SenseiComp>().Appeal(() => done++);
+		Host.RunSeconds(1);
+		go.GetComponent<SenseiComp>().Appeal(() => done++);   // while the stamp still shrinks
+		Host.RunSeconds(3.5f);
+		Assert.Equal(1, done);
+		Assert.Equal(size, stamp.localScale);
 	});
 
 	[Fact]
@@ -227,8 +269,8 @@ public class ComponentTests
 		Touch(30, TouchPhase.Canceled, 3);
 		Host.Frame();
 		Mouse(100, true); Mouse(110, true); Mouse(110, false); Mouse(120, false);
-		Assert.Equal(new[] { "begin 10,20 d0", "press 15,20 d5", "press 15,20 d0", "end 15,20", "cancel 3",
-			"begin 100,50 d0", "press 110,50 d10", "end 110,50" }, ear.Heard);
+		Assert.Equal(new[] { "begin 10,20 d0", "press 15,20 d5 Moved", "press 15,20 d0 Stationary", "end 15,20 Ended", "cancel 3",
+			"begin 100,50 d0", "press 110,50 d10 Moved", "end 110,50 Ended" }, ear.Heard);
 		Assert.Equal(ear.Heard, own.Heard);
 	});
 

@@ -45,11 +45,12 @@ public class DataTests
 		}
 
 		int textures = 0;
+		JsonData same = JsonMapper.ToObject(ResourceManager.TextLoad(def.c_CharTablePath));
 		foreach (char c in letters)
 		{
 			CharTable.TextureLoad(c, tex => { if (tex is Texture2D) textures++; });
 			Assert.True(ResourceManager.AudioClipLoad(def.c_AudioClipPath + CharTable.VoiceNameGet(c)) != null, c + " voice");
-			SameCharTable.isSame(c, '#');	// throws when the letter is no key
+			Assert.True(same.ContainsKey(c.ToString()), c + " look-alikes");
 		}
 		Host.Frame();
 		Host.Frame();
@@ -60,7 +61,7 @@ public class DataTests
 
 	[Fact]
 	public void ResourceManager_caches_prefabs_and_loads_text_sound_and_png() => Fresh.Run(() => {
-		Game.Capture();
+		StringBuilder log = Game.Capture();
 		Prefabs.Register();
 		const string path = "Prefabs/SenseiNG";
 		GameObject prefab = ResourceManager.PrefabLoad(path, ResourceManager.eGroup.GUI);
@@ -76,6 +77,15 @@ public class DataTests
 		Assert.Null(ResourceManager.PrefabLoad("Prefabs/Later", ResourceManager.eGroup.GUI));
 		ResourceManager.PrefabDelete("Prefabs/Later", ResourceManager.eGroup.GUI);
 		Assert.Equal("Later", ResourceManager.PrefabLoad("Prefabs/Later", ResourceManager.eGroup.GUI).name);
+		// Deleting lets go of the cached prefab (the engine is asked to destroy no asset), by name,
+		// by reference and by group, a failed load included.
+		ResourceManager.PrefabDelete("Prefabs/Later", ResourceManager.eGroup.GUI);
+		ResourceManager.PrefabDelete(prefab);
+		ResourceManager.PrefabLoad("Prefabs/None", ResourceManager.eGroup.MONSTER);
+		ResourceManager.PrefabLoad(path, ResourceManager.eGroup.MONSTER);
+		ResourceManager.PrefabDeleteAll();
+		Assert.DoesNotContain("Error", log.ToString());
+		Assert.NotNull(ResourceManager.PrefabLoadAndInstantiate(path, ResourceManager.eGroup.GUI, Vector3.zero).GetComponent<SenseiNG>());
 
 		Assert.Contains("\"apple\"", ResourceManager.TextLoad("Texts/FlashTbl"));
 		Assert.Null(ResourceManager.TextLoad("Texts/None"));
@@ -98,6 +108,8 @@ public class DataTests
 		AssetAsyncLoader.Create(AssetAsyncLoader.ePlace.StramingAsset, typeof(Texture2D), "font/none", o => got["missing"] = o);
 		AssetAsyncLoader.Create(AssetAsyncLoader.ePlace.URI, typeof(Texture2D), uri, o => got["uri"] = o);
 		AssetAsyncLoader.Create(AssetAsyncLoader.ePlace.URI, typeof(TextAsset), textUri, o => got["uritext"] = o);
+		AssetAsyncLoader.Create(AssetAsyncLoader.ePlace.Resource, typeof(TextAsset), "Texts/None", o => got["resnone"] = o);
+		AssetAsyncLoader.Create(AssetAsyncLoader.ePlace.StramingAsset, typeof(TextAsset), "none", o => got["sanone"] = o);
 		Assert.Empty(got);
 		Host.Frame();
 		Host.Frame();
@@ -109,6 +121,9 @@ public class DataTests
 		// A missing file is logged and still answered, with a blank 4x4 texture.
 		Assert.Equal(4, ((Texture2D)got["missing"]).width);
 		Assert.Contains("Error: AssetAsynLoader Error(read)", log.ToString());
+		// A missing text is answered with null.
+		Assert.Null(got["resnone"]);
+		Assert.Null(got["sanone"]);
 		// Each loader removes itself once it has answered.
 		Assert.DoesNotContain(Player.ActiveObjects(), g => g.name.StartsWith("AssetAsyncLoader"));
 	});
@@ -136,6 +151,7 @@ public class DataTests
 		Assert.True(SameCharTable.isSame("cos", "COS"));
 		Assert.False(SameCharTable.isSame("cat", "CAT"));
 		Assert.False(SameCharTable.isSame("CAT", "CATS"));
+		Assert.False(SameCharTable.isSame('#', 'A'));   // no key: no look-alikes
 	});
 
 	// ResourceManager.StringGet reads the table of the system language (from LC_ALL or LANG).

@@ -65,6 +65,21 @@ public class HandTests
 		Assert.DoesNotContain(read, char.IsLetter);
 	});
 
+	[Fact]
+	public void A_second_CreateManager_before_the_plugin_is_ready_calls_each_back_once() => Fresh.Run(() => {
+		Game.Capture();
+		Prefabs.Register();
+		var called = new List<string>();
+		HandReconManager m = HandReconManager.CreateManager(() => called.Add("first " + Time.frameCount));
+		Assert.Same(m, HandReconManager.CreateManager(() => called.Add("second " + Time.frameCount)));
+		for (int i = 0; i < 30; i++) Host.Frame();
+		// Both once, in the frame after the plugin said it is ready.
+		Assert.Equal(2, called.Count);
+		called.Sort();
+		Assert.StartsWith("first ", called[0]);
+		Assert.Equal(called[0].Substring(6), called[1].Substring(7));
+	});
+
 	// The manager from its prefab, once the plugin has said it is ready.
 	static HandReconManager Manager()
 	{

@@ -130,6 +130,17 @@ public class PlayTests
 		Assert.Contains("UI Root/UIPanel panel-alpha=1", p.Show());
 		Assert.Equal(0, Focused(p));
 		Assert.Matches(@"\[sound\] letter_a\n(.*\n)*\[sound\] word_apple\n", log.ToString());	// the voices
+
+		// A finger held on the small movie for a second bounces it once, from the touch: it is at
+		// rest soon after the lift.
+		p.Wait(1);
+		float small = MovieScale(p);
+		var on = new Vector2(512, 550);
+		Host.SetInput(new[] { new Touch(0, on, TouchPhase.Began) }, on, true);
+		for (int i = 0; i < 30; i++) { Host.Frame(); Host.SetInput(new[] { new Touch(0, on, TouchPhase.Stationary) }, on, true); }
+		Host.SetInput(new[] { new Touch(0, on, TouchPhase.Ended) }, on, false);
+		p.Wait(0.3f);
+		Assert.Equal(small, MovieScale(p), 3);
 	});
 
 	[Fact]
@@ -144,6 +155,17 @@ public class PlayTests
 		Assert.Contains("[sound] letter_a\n", log.ToString(heard, log.Length - heard));	// says the letter
 		// A wrong letter leaves the frame waiting (Clear takes its ink away).
 		Assert.False(Takes(p, X));
+		Assert.True(p.Tap("ClearButton"));
+		// An X whose last stroke is lifted over a button still ends and is judged; so is a blank answer.
+		heard = log.Length;
+		Rect f1 = Frames(p)[1].box;
+		Write(p, f1, "20,10 80,90");
+		Player.Stroke(new Vector2(f1.x + f1.width * 0.2f, f1.y + f1.height * 0.9f), new Vector2(f1.x + f1.width * 0.8f, f1.y + f1.height * 0.1f), new Vector2(80, 80));
+		p.Wait(2);
+		Assert.Contains("TargetChar = P", log.ToString(heard, log.Length - heard));
+		GameObject.Find("HandReconManager").SendMessage("onRecognize", "{\"STRING\":\" \",\"CANDIDATES\":[{\"chars\":[32],\"scores\":[0]}]}");
+		Assert.DoesNotContain("Exception", log.ToString(heard, log.Length - heard));
+		Assert.Equal(1, Focused(p));
 		Assert.True(p.Tap("ClearButton"));
 		Assert.True(Takes(p, P));
 		Assert.True(Takes(p, P));
@@ -306,6 +328,27 @@ public class PlayTests
 		Options(p, "slide HanteiLevelSlider 1");
 		ToDrill(p, "EasyButton");
 		Assert.False(Takes(p, A2));
+	});
+
+	[Fact]
+	public void Easy_frame_on_a_letter_inside_its_word_enlarges_and_restores_that_glyph() => Fresh.Run(() => {
+		// The game's data with A's word made CAT, so A's frame is on the second glyph.
+		string root = Directory.CreateTempSubdirectory().FullName;
+		Directory.CreateSymbolicLink(Path.Combine(root, "StreamingAssets"), Path.Combine(Root, "StreamingAssets"));
+		Directory.CreateDirectory(Path.Combine(root, "Resources", "Texts"));
+		Directory.CreateSymbolicLink(Path.Combine(root, "Resources", "Sounds"), Path.Combine(Root, "Resources", "Sounds"));
+		foreach (string f in Directory.GetFiles(Path.Combine(Root, "Resources", "Texts")))
+			File.WriteAllText(Path.Combine(root, "Resources", "Texts", Path.GetFileName(f)), File.ReadAllText(f).Replace("[\"apple\"]", "[\"cat\"]"));
+		Capture();
+		Host.ProjectRoot = root;
+		Player p = new Player(1024, 768, Path.GetTempFileName());
+		p.Wait(4);
+		ToDrill(p, "EasyButton");
+		float Glyph(int i) { return p.Find("StringPanel/" + i).transform.localScale.x; }
+		float size = Glyph(0);
+		Assert.Equal(size * 1.5f, Glyph(1), 3);
+		Assert.True(Takes(p, A));
+		for (int i = 0; i < 3; i++) Assert.Equal(size, Glyph(i), 3);
 	});
 
 	[Fact]

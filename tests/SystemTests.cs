@@ -25,6 +25,7 @@ public class SystemTests
 	public void SceneLoad_under_the_cover_and_SceneMove_back_down_the_stack() => Fresh.Run(() => {
 		Scenes();
 		int done = 0;
+		Loading.ActiveHalf();   // the cover is taken twice before its first frame
 		GameSystem.SceneLoad(def.Scene.PLAY, () => done++);
 		Host.RunSeconds(0.5f);
 		// The cover shows first; the old scene stays until it has faded in.
@@ -50,6 +51,10 @@ public class SystemTests
 		Assert.Equal(2, done);
 		Assert.Equal(def.Scene.SELECT, GameSystem.currentSceneNo);
 		Assert.NotNull(GameObject.Find("InSelect"));
+		// A scene that is not on the stack is loaded and leaves the stack as it is.
+		GameSystem.SceneMove(def.Scene.TITLE, null);
+		Host.RunSeconds(3);
+		Assert.NotNull(GameObject.Find("InTitle"));
 		// Only play is left to go back to.
 		Assert.True(GameSystem.ScenePop(null));
 		Host.RunSeconds(3);

@@ -136,7 +136,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         public byte[] bytes { get; }
         public string error { get; }
@@ -153,6 +153,7 @@ namespace UnityEngine
         {
             get { var t = new Texture2D(8, 8); if (bytes != null) t.LoadImage(bytes); return t; }
         }
+        public void Dispose() {}
     }
 
     public static class PlayerPrefs
