@@ -85,7 +85,7 @@ public class DrawVectorLine : MonoBehaviour {
 	{
 		if (m_bUpdated)
 		{
-			Update0(m_nTouchStatus, m_TouchPos);
+			UpdateTouch(m_nTouchStatus, m_TouchPos);
 			m_bUpdated = false;
 		}
 	}
@@ -112,7 +112,7 @@ public class DrawVectorLine : MonoBehaviour {
 	/// <summary>
 	/// Status 1 starts a stroke, 0 continues it, -1 ends it; other values are ignored.
 	/// </summary>
-	void Update0(int p_nTouchStatus, Vector2 p_TouchPos) 
+	void UpdateTouch(int p_nTouchStatus, Vector2 p_TouchPos) 
 	{
 		// Begin drawing a line when the mouse is first clicked down
 		if (p_nTouchStatus == 1) 

@@ -182,10 +182,10 @@ public class GameSystem : def {
     public static void SceneLoad(def.Scene sceneNo, OnSceneLoadComplete onComplete)
     {
         // Fails with a null reference if Create was never called.
-        s_Instance.SceneLoad_Exec0(sceneNo, onComplete);
+        s_Instance.SceneLoadStart(sceneNo, onComplete);
     }
 
-    public void SceneLoad_Exec0(def.Scene sceneNo, OnSceneLoadComplete onComplete){
+    public void SceneLoadStart(def.Scene sceneNo, OnSceneLoadComplete onComplete){
         StartCoroutine(s_Instance.SceneLoad_Exec(sceneNo, onComplete));
     }
 

@@ -1222,22 +1222,22 @@ public class ScenePlay : MonoBehaviour
 	void InputFrame_Focus (int p_nIndex)
 	{
 		// 前回の考査を止める
-		int a_nIndex1, a_nIndex2;
+		int a_nIndex, a_nLastIndex;
 		
 		// A negative current index (set to -1 before the first focus) takes the reset branch:
 		// every frame returns to its original scale, is hidden and loses its blink tween.
 		if (m_nCurrentCharIndex >= 0) {
 			// The loop visits only the previously focused index (start and end are both
 			// m_nCurrentCharIndex); it undoes the enlargement applied when that frame was focused.
-			for (a_nIndex1 = a_nIndex2 = m_nCurrentCharIndex; a_nIndex1 <= a_nIndex2; a_nIndex1++){
-				if (m_InputFrameTexture[a_nIndex1] != null) {
-					m_InputFrameTexture[a_nIndex1].color = Color.black;
-					Vector3 a_Sc = m_InputFrameTexture[a_nIndex1].transform.localScale;
+			for (a_nIndex = a_nLastIndex = m_nCurrentCharIndex; a_nIndex <= a_nLastIndex; a_nIndex++){
+				if (m_InputFrameTexture[a_nIndex] != null) {
+					m_InputFrameTexture[a_nIndex].color = Color.black;
+					Vector3 a_Sc = m_InputFrameTexture[a_nIndex].transform.localScale;
 					a_Sc /= c_InputFrameScaling;
-					m_InputFrameTexture[a_nIndex1].transform.localScale = a_Sc;
+					m_InputFrameTexture[a_nIndex].transform.localScale = a_Sc;
 				}
 				// The glyph that the focus enlarged: the target's place in the word when one is set.
-				int nCopybookCharIndex = (m_nCurrentCharIndexInStr != -1) ? m_nCurrentCharIndexInStr : a_nIndex1;
+				int nCopybookCharIndex = (m_nCurrentCharIndexInStr != -1) ? m_nCurrentCharIndexInStr : a_nIndex;
 				if (m_CopybookTexture[nCopybookCharIndex] != null) {
 					Vector3 a_Sc = m_CopybookTexture[nCopybookCharIndex].transform.localScale;
 					a_Sc /= c_InputCopybookScaling;
@@ -1246,9 +1246,9 @@ public class ScenePlay : MonoBehaviour
 				
 				// 複数文字対応
 				
-				if (m_InputFrameTexture[a_nIndex1] != null) {
-					Vector3 a_posParent		= m_InputFrameTexture[a_nIndex1].transform.parent.localPosition;
-					Vector3 a_posBoundary	= m_InputFrameTexture[a_nIndex1].transform.localPosition;
+				if (m_InputFrameTexture[a_nIndex] != null) {
+					Vector3 a_posParent		= m_InputFrameTexture[a_nIndex].transform.parent.localPosition;
+					Vector3 a_posBoundary	= m_InputFrameTexture[a_nIndex].transform.localPosition;
 					Vector2	a_ScrSize		= GameUtils.ScreenSize();
 
 					a_posBoundary			+= a_posParent;
@@ -1274,28 +1274,28 @@ public class ScenePlay : MonoBehaviour
 					
 					// The traced stroke for this index shrinks about the frame centre by 1/1.5, so
 					// it matches the copybook glyph shrinking back to its normal size.
-					drawPath.Scale(a_nIndex1, a_posBoundary, (1.0f / c_InputCopybookScaling));
+					drawPath.Scale(a_nIndex, a_posBoundary, (1.0f / c_InputCopybookScaling));
 				}
 			}
 		} else {
-			a_nIndex1					= 0;
-			a_nIndex2					= m_InputFrameTexture.Count - 1;
+			a_nIndex					= 0;
+			a_nLastIndex					= m_InputFrameTexture.Count - 1;
 			
-			for (; a_nIndex1 <= a_nIndex2; a_nIndex1++){
-				Vector3 a_PosOrg		= m_InputFramePosOrg[a_nIndex1];
-				Vector3 a_ScaleOvg		= m_InputFrameScaleOrg[a_nIndex1];
+			for (; a_nIndex <= a_nLastIndex; a_nIndex++){
+				Vector3 a_PosOrg		= m_InputFramePosOrg[a_nIndex];
+				Vector3 a_ScaleOvg		= m_InputFrameScaleOrg[a_nIndex];
 
-				if (m_InputFrameTexture[a_nIndex1] != null) {
-					m_InputFrameTexture[a_nIndex1].color = Color.black;
-					m_InputFrameTexture[a_nIndex1].transform.localScale	= a_ScaleOvg;
-					m_InputFrameTexture[a_nIndex1].enabled				= false;
+				if (m_InputFrameTexture[a_nIndex] != null) {
+					m_InputFrameTexture[a_nIndex].color = Color.black;
+					m_InputFrameTexture[a_nIndex].transform.localScale	= a_ScaleOvg;
+					m_InputFrameTexture[a_nIndex].enabled				= false;
 				}
-				int nCopybookCharIndex = (m_nCurrentCharIndexInStr != -1) ? m_nCurrentCharIndexInStr : a_nIndex1;
+				int nCopybookCharIndex = (m_nCurrentCharIndexInStr != -1) ? m_nCurrentCharIndexInStr : a_nIndex;
 				if (m_CopybookTexture[nCopybookCharIndex] != null) {
 					m_CopybookTexture[nCopybookCharIndex].transform.localScale = a_ScaleOvg;
 				}
 
-				TweenColor tc = m_InputFrameTexture[a_nIndex1].gameObject.GetComponent<TweenColor>();
+				TweenColor tc = m_InputFrameTexture[a_nIndex].gameObject.GetComponent<TweenColor>();
 				if (tc != null) {
 					Destroy(tc);
 				}

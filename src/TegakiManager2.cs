@@ -701,16 +701,16 @@ public class TegakiManager2 : MonoBehaviour
     /// </summary>
     public Rect Pos_ConvCameraPos(Rect screenRect)
     {
-        Vector3 vec31 = new Vector3(screenRect.x, screenRect.y, 0);
-        Vector3 vec32 = new Vector3(screenRect.width, screenRect.height, 0);
+        Vector3 vec3Origin = new Vector3(screenRect.x, screenRect.y, 0);
+        Vector3 vec3Size = new Vector3(screenRect.width, screenRect.height, 0);
 
-        Vector3 vec31New = tegakiCamera.ScreenToWorldPoint(vec31);
-        Vector3 vec32New = tegakiCamera.ScreenToWorldPoint(vec32);
+        Vector3 vec3OriginWorld = tegakiCamera.ScreenToWorldPoint(vec3Origin);
+        Vector3 vec3SizeWorld = tegakiCamera.ScreenToWorldPoint(vec3Size);
 
-        screenRect.x = vec31New.x;
-        screenRect.y = vec31New.y;
-        screenRect.width = vec32New.x;
-        screenRect.height = vec32New.y;
+        screenRect.x = vec3OriginWorld.x;
+        screenRect.y = vec3OriginWorld.y;
+        screenRect.width = vec3SizeWorld.x;
+        screenRect.height = vec3SizeWorld.y;
 
         return screenRect;
     }
