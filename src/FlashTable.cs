@@ -142,32 +142,32 @@ public class FlashTable
 		for (int i = 0; i < str.Length; i++)
 		{
 			char c = str[i];
-			bool isSameChar = true;
+			bool isFirstOccurrence = true;
 			for (int j = 0; j < i; j++)
 			{
 				if(c == str[j])
 				{
-					isSameChar = false;
+					isFirstOccurrence = false;
 					break;
 				}
 			}
 			
-			if(isSameChar)
+			if(isFirstOccurrence)
 			{
-				List<string> limit;
+				List<string> flashFileNames;
 				if (s_Char2Flash.ContainsKey(c))
 				{
-					limit = s_Char2Flash[c];
+					flashFileNames = s_Char2Flash[c];
 				}
 				else
 				{ 
-					limit = new List<string>();
-					s_Char2Flash.Add(c, limit);
+					flashFileNames = new List<string>();
+					s_Char2Flash.Add(c, flashFileNames);
 				}
 				
 				// Files are appended in JSON key order, which decides which one InfoGet(char)
 				// picks.
-				limit.Add(p_FlashFileName);
+				flashFileNames.Add(p_FlashFileName);
 			}
 		}	
 	}

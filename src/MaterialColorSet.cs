@@ -51,17 +51,17 @@ public class MaterialColorSet : MonoBehaviour
 
 	/**
 	 * @brief FadeIn開始
-	 * @param p_ToColor FadeIn開始時のColor（透明になって終わる）
+	 * @param p_FromColor FadeIn開始時のColor（透明になって終わる）
 	 * @param p_fDuration FadeIn時間
 	 */
-	public void FadeIn_Start(Color p_ToColor, float p_fDuration)
+	public void FadeIn_Start(Color p_FromColor, float p_fDuration)
 	{
 		// フェードイン時間
 		m_bFade = true;
 		m_FadeTime = 0;
 		m_FadeTimeMax = p_fDuration;
-		m_FadeColorFrom = p_ToColor;
-		m_FadeColorTo = p_ToColor;
+		m_FadeColorFrom = p_FromColor;
+		m_FadeColorTo = p_FromColor;
 		// Fade in runs from the given colour to the same colour at alpha 0.
 		m_FadeColorTo.a = 0.0f;	// 透明で終了
 	}

@@ -259,8 +259,8 @@ public class OptionPanel : MonoBehaviour
 								{
 									for (int lvNo = 0; lvNo < mode["MENU"].Count; lvNo++)
 									{
-										def.eDifficulty eType = (def.eDifficulty)difNo;
-										string strClearKey = (string)mode["NAME"] + "_" + (string)mode["MENU"][lvNo]["PROP_KEY"] + "_" + eType.ToString();
+										def.eDifficulty difficulty = (def.eDifficulty)difNo;
+										string strClearKey = (string)mode["NAME"] + "_" + (string)mode["MENU"][lvNo]["PROP_KEY"] + "_" + difficulty.ToString();
 										Config.Set(Config.eProperty.bModeCleared, strClearKey, 0);
 									}
 								}

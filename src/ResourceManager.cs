@@ -41,20 +41,20 @@ public class ResourceManager : MonoBehaviour
 	private static System.Collections.Hashtable GroupHashtableGet( eGroup groupNo )
 	{
 		// Creates the group on first access, so every lookup of a group is non-null.
-		System.Collections.Hashtable array = null;
+		System.Collections.Hashtable groupTable = null;
 
 		// すでに同じグループが存在したら
 		if (s_ResourceGroup.ContainsKey (groupNo)) {
-			array = (System.Collections.Hashtable)s_ResourceGroup[groupNo];
+			groupTable = (System.Collections.Hashtable)s_ResourceGroup[groupNo];
 		}
 		// 見つからなかったら新規作成
 		else {
 			// 新規のグループ追加
-			array = new System.Collections.Hashtable();
-			s_ResourceGroup.Add(groupNo, array);
+			groupTable = new System.Collections.Hashtable();
+			s_ResourceGroup.Add(groupNo, groupTable);
 		}
 
-		return array;
+		return groupTable;
 	}
 	
 	/** プレハブロード
@@ -65,19 +65,19 @@ public class ResourceManager : MonoBehaviour
 	public static GameObject PrefabLoad( String prefabName, eGroup groupNo)
 	{
 		// グループのハッシュテーブル読み込み
-		System.Collections.Hashtable array = GroupHashtableGet(groupNo);
+		System.Collections.Hashtable groupTable = GroupHashtableGet(groupNo);
 
 		GameObject load;
 		// すでに同じプレハブが存在したら
-		if (array.ContainsKey (prefabName)) {
-			load = (GameObject)array [prefabName];
+		if (groupTable.ContainsKey (prefabName)) {
+			load = (GameObject)groupTable [prefabName];
 		}
 		// 見つからなかったら追加
 		else {
 			// A failed load caches null under the name, so later calls return null without trying
 			// to load again.
 			load = (GameObject)Resources.Load (prefabName, typeof(GameObject));
-			array.Add (prefabName, load);
+			groupTable.Add (prefabName, load);
 		}
 		
 		return load;
@@ -106,12 +106,12 @@ public class ResourceManager : MonoBehaviour
 	public static void PrefabDelete(String prefabName, eGroup groupNo)
 	{
 		// グループのハッシュテーブル読み込み
-		System.Collections.Hashtable array = GroupHashtableGet(groupNo);
+		System.Collections.Hashtable groupTable = GroupHashtableGet(groupNo);
 		
 		// すでに同じプレハブが存在したら削除
-		if (array.ContainsKey (prefabName)) {
+		if (groupTable.ContainsKey (prefabName)) {
 			// Only the cache lets go of the prefab; the engine frees the asset once nothing uses it.
-			array.Remove(prefabName);
+			groupTable.Remove(prefabName);
 			Resources.UnloadUnusedAssets();
 		}
 	}
@@ -143,10 +143,10 @@ public class ResourceManager : MonoBehaviour
 	public static void PrefabDeleteGroup( eGroup groupNo )
 	{
 		// グループのハッシュテーブル読み込み
-		System.Collections.Hashtable array = GroupHashtableGet(groupNo);
+		System.Collections.Hashtable groupTable = GroupHashtableGet(groupNo);
 		
 		// The cache lets go of each prefab; the engine frees them once nothing uses them.
-		array.Clear();
+		groupTable.Clear();
 		s_ResourceGroup.Remove(groupNo);
 		Resources.UnloadUnusedAssets();
 	}

@@ -972,7 +972,7 @@ public class ScenePlay : MonoBehaviour
 	
 	void LWF_ToSmall()
 	{
-		int		charIndex	= 1;
+		int		layoutRow	= 1;
 		float	c_fToTime	= 1.0f;
 		
 		float	scx	= Screen.width / 720.0f;
@@ -983,13 +983,13 @@ public class ScenePlay : MonoBehaviour
 			scx = scy;
 		}
 		
-		// The small layout uses row 1 of c_LWFPos (0.56 scale, times 1.2 here), and the position
-		// factor is 0.5.
-		scx *= c_LWFPos[charIndex, 1] * 1.2f;
+		// The small layout uses row 1 of c_LWFPos (0.5 scale, times 1.2 here), and the position
+		// factor is 0.56.
+		scx *= c_LWFPos[layoutRow, 1] * 1.2f;
 		
 		
 		Vector3 scale = new Vector3(scx, scx, 1);
-		Vector3 pos = new Vector3(Screen.width / 2, -Screen.height / 2 * c_LWFPos[charIndex, 0], 0);
+		Vector3 pos = new Vector3(Screen.width / 2, -Screen.height / 2 * c_LWFPos[layoutRow, 0], 0);
 
 		float	fLWFWidth = 400.0f * scx;
 		float	fLWFHeight = 200.0f * scx;
@@ -997,7 +997,7 @@ public class ScenePlay : MonoBehaviour
 		float	fLWFOX = Screen.width / 2;
 		// The touch rectangle is 400x200 scaled units, centred where the small-sized animation
 		// ends up. Tapping it in the Write state replays the animation and the voice.
-		float	fLWFOY = Screen.height * (1.0f - (c_LWFPos[charIndex, 0] / 2.0f));
+		float	fLWFOY = Screen.height * (1.0f - (c_LWFPos[layoutRow, 0] / 2.0f));
 
 		m_LWFRect = new Rect(
 			fLWFOX - (fLWFWidth / 2),
@@ -1011,7 +1011,7 @@ public class ScenePlay : MonoBehaviour
 	}
 	void LWF_ToLarge()
 	{
-		int charIndex = 0;
+		int layoutRow = 0;
 		
 		float	scx = Screen.width / 720.0f;
 		float	scy = Screen.height / 480.0f;
@@ -1021,10 +1021,10 @@ public class ScenePlay : MonoBehaviour
 			scx = scy;
 		}
 		
-		scx *= c_LWFPos[charIndex, 1];
+		scx *= c_LWFPos[layoutRow, 1];
 		
 		Vector3 scale = new Vector3(scx, scx, 1);
-		Vector3 pos = new Vector3(Screen.width / 2, -Screen.height / 2 * c_LWFPos[charIndex, 0], 0);
+		Vector3 pos = new Vector3(Screen.width / 2, -Screen.height / 2 * c_LWFPos[layoutRow, 0], 0);
 		
 		iTween.MoveTo(m_LWF.rootObject, pos, 2.0f);
 		iTween.ScaleTo(m_LWF.rootObject, scale, 2.0f);	

@@ -276,10 +276,10 @@ public class TegakiManager2 : MonoBehaviour
 
                         Vector2 vec2WorkPos = touch.position;
 
-                        Vector2 vec2Temp = Pos_ConvReconPos(vec2WorkPos);
-                        int nCurrentInputAreaNo = InputAreaNo_Get(vec2Temp);
+                        Vector2 vec2ReconPos = Pos_ConvReconPos(vec2WorkPos);
+                        int nCurrentInputAreaNo = InputAreaNo_Get(vec2ReconPos);
 
-                        Debug.Log("ReconPos = " + vec2Temp.x + ", " + vec2Temp.y + ", Area=" + nCurrentInputAreaNo + "/" + m_nCurrentInputAreaNo);
+                        Debug.Log("ReconPos = " + vec2ReconPos.x + ", " + vec2ReconPos.y + ", Area=" + nCurrentInputAreaNo + "/" + m_nCurrentInputAreaNo);
 
                         // -1 : 認識範囲からみてタッチしてる所が範囲外
                         // それ以外 : 認識範囲内
@@ -563,8 +563,8 @@ public class TegakiManager2 : MonoBehaviour
 
     /// <summary>
     /// Runs one recognition and waits each frame until onReconEnd sets m_bRecognized. A match,
-    /// exact or by SameCharTable, reports the area; in Multi mode it advances to the next area and
-    /// reports the whole string after the last one.
+    /// exact or by SameCharTable, reports the area; in Word or Free mode it advances to the next
+    /// area and reports the whole string after the last one.
     /// </summary>
     private IEnumerator AutoRecon_Exec()
     {

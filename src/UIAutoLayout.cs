@@ -25,17 +25,16 @@ public class UIAutoLayout : MonoBehaviour {
 	/// height is 720.5 and the width 720.5*1.777+0.5, about 1281.4.
 	/// </summary>
 	private void calcScale(){
-		float uiH = 1024.0f;
-		float uiW = 768;
+		float uiW = 1024.0f;
+		float uiH = 768;
 		float screenRetio = (float)Screen.width / (float)Screen.height;
 		
 		if ( uiRoot != null ){
-			uiW = (uiRoot.manualHeight + 0.5f);
-			uiH = uiW * screenRetio + 0.5f;
+			uiH = (uiRoot.manualHeight + 0.5f);
+			uiW = uiH * screenRetio + 0.5f;
 		}
 		
-		// x holds the width and y the height, despite the variable names above.
-		Vector3 screenSize = new Vector3( uiH, uiW, 0.0f );
+		Vector3 screenSize = new Vector3( uiW, uiH, 0.0f );
 		
 		UISprite[] sprites = GetComponents<UISprite>();
 		foreach( UISprite sprite in sprites ){

@@ -335,8 +335,8 @@ public class UIDialog : MonoBehaviour{
 		Vector3 screenSize = new Vector3(Screen.width,Screen.height,1.0f);
 		BoxCollider bc = GetComponent<BoxCollider>();
 		if( bc != null ){
-			GameObject radOwner = gameObject.transform.root.gameObject;
-			UIRoot root = radOwner.GetComponent<UIRoot>();
+			GameObject rootObj = gameObject.transform.root.gameObject;
+			UIRoot root = rootObj.GetComponent<UIRoot>();
 			if( root != null ){
 				screenSize = new Vector3(Screen.width*root.activeHeight/Screen.height + 32,root.activeHeight + 32, 1.0f);
 				bc.size = screenSize;

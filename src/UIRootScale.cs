@@ -30,16 +30,16 @@ public class UIRootScale : MonoBehaviour {
 		if (manualWidth <= 0) return;
 		if (manualHeight <= 0) return;
 		
-		int newWidth = manualHeight;
+		int newHeight = manualHeight;
 		
 		// aspect > 1 means the screen is narrower than the target; for 1280x720 on 1024x768 it is
 		// 768*1280/(1024*720)=1.333, so manualHeight becomes 960.
 		float aspect = (float)(Screen.height * manualWidth) / (float)(Screen.width * manualHeight);
 		if (aspect > 1.0f)
-			newWidth = (int)(newWidth * aspect);
+			newHeight = (int)(newHeight * aspect);
 		
 		if (uiRoot_.scalingStyle != UIRoot.Scaling.FixedSize) uiRoot_.scalingStyle = UIRoot.Scaling.FixedSize;
-		if (uiRoot_.manualHeight != newWidth) uiRoot_.manualHeight = newWidth;
+		if (uiRoot_.manualHeight != newHeight) uiRoot_.manualHeight = newHeight;
 		
 		// Clamps are cleared so NGUI does not override the computed height.
 		if (uiRoot_.minimumHeight > 1) uiRoot_.minimumHeight = 1;
