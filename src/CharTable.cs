@@ -70,8 +70,7 @@ public class CharTable
 		LitJson.JsonData jsonValue = m_Table[p_Char.ToString()];
 		LitJson.JsonData flash_Table = jsonValue["FLASH"];
 		// Only the first entry of the FLASH array is used.
-		string flash = (string)flash_Table[0];
-		return flash;
+		return (string)flash_Table[0];
 	}
 
 	public static string VoiceNameGet(char p_Char)
@@ -79,8 +78,7 @@ public class CharTable
 		//SAMPLE(json):	"VOICE":	"what"
 
 		LitJson.JsonData jsonValue = m_Table[p_Char.ToString()];
-		string flash = (string)jsonValue["VOICE"];
-		return flash;
+		return (string)jsonValue["VOICE"];
 	}
 
 	//-----------------------------------------------------------------------------

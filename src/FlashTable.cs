@@ -122,8 +122,7 @@ public class FlashTable
 			return null;
 		}
 		
-		string str = (string)jsonValueString;
-		return str;
+		return (string)jsonValueString;
 	}
 	
 	/// <summary>
@@ -183,15 +182,13 @@ public class FlashTable
 		
 		//先頭を対応
 		string flashFileName = flashFileNames[0];
-		Dictionary<string,string> strDict = s_Flash2Str[flashFileName];
-		return strDict;
+		return s_Flash2Str[flashFileName];
 	}
 	
 	public static Dictionary<string, string> InfoGet(string p_LWFName)
 	{
 		// Throws if the name is not a key, unlike InfoGet(char), which returns null.
-		Dictionary<string,string> strDict = s_Flash2Str[p_LWFName];
-		return strDict;
+		return s_Flash2Str[p_LWFName];
 	}
 	
 	public static string FindLWFBySpell(string p_Spell)

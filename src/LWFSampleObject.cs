@@ -69,7 +69,7 @@ public class LWFSampleObject : LWFObject
 		rootObject.transform.localPosition = p_CenterPos;
 		rootObject.transform.localScale = p_Scale;
 			
-		LWFSampleObject samples = lwfObject.AddComponent<LWFSampleObject>() as LWFSampleObject;
+		LWFSampleObject samples = lwfObject.AddComponent<LWFSampleObject>();
 		samples.lwfName = p_LWFName;
 
 		samples.m_RootObject = rootObject;

@@ -179,8 +179,7 @@ public class OptionPanel : MonoBehaviour
 		Transform fade_trans = GameUtils.FindTransform("Fade", this.gameObject.transform);
 		if (fade_trans != null)
 		{
-			GameObject fade_obj = fade_trans.gameObject;
-			this.m_FadeColorSet = fade_obj.GetComponent<MaterialColorSet>();
+			this.m_FadeColorSet = fade_trans.gameObject.GetComponent<MaterialColorSet>();
 			this.m_FadeColorSet.color = Color.clear;
 			this.m_FadeColorSet.Apply();
 		}

@@ -903,8 +903,8 @@ public class ScenePlay : MonoBehaviour
 			yield return 0;
 		}
 		
-		m_InputFrameOffset = new Vector3(0, 0, 0);
-		m_InputFrameScale = new Vector3(1f, 1f, 1f);
+		m_InputFrameOffset = Vector3.zero;
+		m_InputFrameScale = Vector3.one;
 		
 		string a_Key		= null;
 		string a_VoiceKey	= null;
@@ -1051,8 +1051,6 @@ public class ScenePlay : MonoBehaviour
 		
 		m_StringPanel.transform.localPosition = new Vector3(0, -140.0f, -1.0f);
 
-		float fYoriginal = 40.0f;
-
 		Vector3	pos = new Vector3();
 		
 		// This converts the screen aspect to a width fraction of a 1024x768 layout. On a 4:3
@@ -1154,9 +1152,7 @@ public class ScenePlay : MonoBehaviour
 					input.transform.localPosition = tex.transform.localPosition + m_InputFrameOffset;
 					input.transform.localScale = tex.transform.localScale;
 					
-					Vector3 a_posOrg = tex.transform.localPosition;
-
-					m_InputFramePosOrg.Add(a_posOrg);
+					m_InputFramePosOrg.Add(tex.transform.localPosition);
 					// The stored scale is the shared per-character scale. The reset branch of
 					// InputFrame_Focus restores both the frame and the copybook glyph to it.
 					m_InputFrameScaleOrg.Add(scale);
@@ -1282,7 +1278,6 @@ public class ScenePlay : MonoBehaviour
 			a_nLastIndex					= m_InputFrameTexture.Count - 1;
 			
 			for (; a_nIndex <= a_nLastIndex; a_nIndex++){
-				Vector3 a_PosOrg		= m_InputFramePosOrg[a_nIndex];
 				Vector3 a_ScaleOvg		= m_InputFrameScaleOrg[a_nIndex];
 
 				if (m_InputFrameTexture[a_nIndex] != null) {
@@ -1341,8 +1336,6 @@ public class ScenePlay : MonoBehaviour
 			}
 			
 			// 現在考査中の文字を表す枠線を大きくちょっと点滅させる
-			Color	a_Color		= m_InputFrameTexture[m_nCurrentCharIndex].color;			
-			
 			TweenColor tc = m_InputFrameTexture[m_nCurrentCharIndex].gameObject.GetComponent<TweenColor>();
 			if (tc != null) {
 				Destroy(tc);

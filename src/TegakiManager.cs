@@ -160,8 +160,7 @@ public class TegakiManager : MonoBehaviour
 		m_LineRender.material = lineMaterial;
 		m_nVertNum = 1;
 
-		int		layer = LayerMask.NameToLayer(c_DrawLayer);
-		obj.layer = layer;
+		obj.layer = LayerMask.NameToLayer(c_DrawLayer);
 
 		obj.transform.parent = root;
 		obj.transform.localPosition = Vector3.zero;

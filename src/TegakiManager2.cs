@@ -274,9 +274,7 @@ public class TegakiManager2 : MonoBehaviour
 
                         Debug.Log("Touch[" + i + "] = " + touch.fingerId + " / " + touch.position.ToString());
 
-                        Vector2 vec2WorkPos = touch.position;
-
-                        Vector2 vec2ReconPos = Pos_ConvReconPos(vec2WorkPos);
+                        Vector2 vec2ReconPos = Pos_ConvReconPos(touch.position);
                         int nCurrentInputAreaNo = InputAreaNo_Get(vec2ReconPos);
 
                         Debug.Log("ReconPos = " + vec2ReconPos.x + ", " + vec2ReconPos.y + ", Area=" + nCurrentInputAreaNo + "/" + m_nCurrentInputAreaNo);
@@ -690,9 +688,7 @@ public class TegakiManager2 : MonoBehaviour
 
     public Vector3 Pos_ConvCameraPos(Vector3 screenPos)
     {
-        Vector3 vRet = tegakiCamera.ScreenToWorldPoint(screenPos);
-
-        return vRet;
+        return tegakiCamera.ScreenToWorldPoint(screenPos);
     }
 
     /// <summary>

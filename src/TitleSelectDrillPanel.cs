@@ -107,7 +107,7 @@ public class TitleSelectDrillPanel : MonoBehaviour {
 	void DrillButtonAdd( GameObject p_Obj )
 	{
 		GameUtils.AttachChild( listGrid.gameObject, p_Obj );
-		p_Obj.transform.localPosition = new Vector3( 0.0F, 0.0F, 0.0F );
+		p_Obj.transform.localPosition = Vector3.zero;
 	}
 
 	public void Open()

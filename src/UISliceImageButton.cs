@@ -139,7 +139,6 @@ public class UISliceImageButton : MonoBehaviour {
 			}
 		}
 		
-		Color newColor = new Color( sum-r, sum-g, sum-b, a);
-		return newColor;
+		return new Color( sum-r, sum-g, sum-b, a);
 	}
 }
